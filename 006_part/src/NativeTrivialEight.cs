@@ -1,0 +1,16 @@
+using Microsoft.VisualC;
+using System.Runtime.CompilerServices;
+
+[NativeCppClass]
+[DebugInfoInPDB]
+[MiscellaneousBits(64)]
+internal struct NativeTrivialEight
+{
+	/// <summary>
+	/// CopyFrom is empty, so copying this struct needs no member work.
+	/// </summary>
+	[SpecialName]
+	public static unsafe void CopyFrom(NativeTrivialEight* _this, NativeTrivialEight* other)
+	{
+	}
+}

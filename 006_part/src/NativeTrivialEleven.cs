@@ -1,0 +1,16 @@
+using Microsoft.VisualC;
+using System.Runtime.CompilerServices;
+
+[DebugInfoInPDB]
+[NativeCppClass]
+[MiscellaneousBits(64)]
+internal struct NativeTrivialEleven
+{
+	/// <summary>
+	/// CopyFrom is empty, so copying this struct needs no member work.
+	/// </summary>
+	[SpecialName]
+	public static unsafe void CopyFrom(NativeTrivialEleven* _this, NativeTrivialEleven* other)
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using Microsoft.VisualC;
+using System.Runtime.CompilerServices;
+
+[DebugInfoInPDB]
+[MiscellaneousBits(64)]
+[NativeCppClass]
+internal struct NativeTrivialSeven
+{
+	/// <summary>
+	/// CopyFrom is empty, so copying this struct needs no member work.
+	/// </summary>
+	[SpecialName]
+	public static unsafe void CopyFrom(NativeTrivialSeven* _this, NativeTrivialSeven* other)
+	{
+	}
+}
