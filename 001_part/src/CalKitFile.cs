@@ -1,8 +1,12 @@
 using CalKitEditor;
+using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
 internal partial class CalKitFile : NativeHandleBase, ICalKitFileFormat
 {
+    public unsafe CalKitFile(PluginRecord* record, [MarshalAs(UnmanagedType.U1)] bool owns) : base(record, owns)
+    {
+    }
     /// <summary>
     /// Reinterprets the base pointer as a plugin record.
     /// </summary>

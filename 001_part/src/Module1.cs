@@ -6,19 +6,43 @@ using CalKitEditor;
 
 internal partial class Module1
 {
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("nativert", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe void* AllocateNative(uint size);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("nativert", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe void FreeNativeRaw(void* memory);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void ClearBatch(BatchHandle* batch);
+	public static unsafe void ClearBatch(BatchHandle* batch)
+	{
+		// Empties the list as a vector's clear does: end goes back to begin, the storage stays.
+		*(int*)((byte*)batch + 4) = *(int*)batch;
+	}
+
+	[DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe Handle8* MergeSessions(Handle8* target, Handle8* source);
+
+	[DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void CloseSession(Handle8* target);
+
+	internal static unsafe PluginHost* CachedPluginHost;
+
+	internal static unsafe PluginHost* InitializePluginHost(PluginHost* host, CalKitFilePlugins plugins)
+	{
+		// The handle slot at +0, then an empty batch: null begin, end and capacity.
+		int* slots = (int*)host;
+		slots[0] = (int)GCHandle.ToIntPtr(GCHandle.Alloc(plugins));
+		slots[1] = slots[2] = slots[3] = 0;
+		return host;
+	}
 
 	internal static unsafe void LaunchDialog(DialogHandle* dialog, [MarshalAs(UnmanagedType.U1)] bool modal, WindowStartupLocation location)
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using Agilent.CTD.Utility;
 
 /// <summary>
 /// Holds one native pointer and frees it on Dispose only when ownsHandle is true, so borrowed

@@ -5,6 +5,9 @@ using Microsoft.VisualC;
 
 public sealed partial class SafeCalKitHandle : NativeHandleBase
 {
+    public unsafe SafeCalKitHandle(PluginHost* host, [MarshalAs(UnmanagedType.U1)] bool owns) : base(host, owns)
+    {
+    }
     /// <summary>
     /// Reinterprets the base pointer as the shared plugin host.
     /// </summary>

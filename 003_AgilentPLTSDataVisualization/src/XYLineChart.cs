@@ -416,6 +416,8 @@ namespace Agilent.PLTS.DataVisualization
         {
             foreach (Marker marker in this.markerList)
             {
+                // Each Redraw attaches again, so the handler is removed first to be attached once.
+                marker.Moved -= new MarkerMovedEventHandler(this.marker_Moved);
                 marker.Moved += new MarkerMovedEventHandler(this.marker_Moved);
             }
         }

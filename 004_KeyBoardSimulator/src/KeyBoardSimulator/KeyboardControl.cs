@@ -820,7 +820,8 @@ namespace KeyBoardSimulator
             this.b46.Size = new System.Drawing.Size(30, 30);
             this.b46.TabIndex = 1;
             this.b46.TabStop = false;
-            this.b46.Text = "&&";
+            this.b46.Text = "&";
+            this.b46.UseMnemonic = false;
             this.b46.Click += new System.EventHandler(this.On_KeyPad_Click);
             this.b46.Enter += new System.EventHandler(this.On_Get_Focus);
             this.b46.KeyDown += new System.Windows.Forms.KeyEventHandler(this.On_KeyPad_KeyDown);
