@@ -15,11 +15,11 @@ internal partial class Module1
         {
             for (int offset = 4; offset <= 12; offset += 4)
             {
-                BufferIterator** left = (BufferIterator**)((nint)@this + offset);
-                BufferIterator** right = (BufferIterator**)((nint)obj + offset);
+                int* left = (int*)((nint)@this + offset);
+                int* right = (int*)((nint)obj + offset);
                 if (left != right)
                 {
-                    BufferIterator* temp = *left;
+                    int temp = *left;
                     *left = *right;
                     *right = temp;
                 }
@@ -36,11 +36,11 @@ internal partial class Module1
         {
             for (int offset = 4; offset <= 12; offset += 4)
             {
-                NativeTypedArray** left = (NativeTypedArray**)((nint)@this + offset);
-                NativeTypedArray** right = (NativeTypedArray**)((nint)obj + offset);
+                int* left = (int*)((nint)@this + offset);
+                int* right = (int*)((nint)obj + offset);
                 if (left != right)
                 {
-                    NativeTypedArray* temp = *left;
+                    int temp = *left;
                     *left = *right;
                     *right = temp;
                 }
@@ -57,11 +57,11 @@ internal partial class Module1
         {
             for (int offset = 4; offset <= 12; offset += 4)
             {
-                StridedSlot** left = (StridedSlot**)((nint)@this + offset);
-                StridedSlot** right = (StridedSlot**)((nint)obj + offset);
+                int* left = (int*)((nint)@this + offset);
+                int* right = (int*)((nint)obj + offset);
                 if (left != right)
                 {
-                    StridedSlot* temp = *left;
+                    int temp = *left;
                     *left = *right;
                     *right = temp;
                 }
@@ -78,11 +78,11 @@ internal partial class Module1
         {
             for (int offset = 4; offset <= 12; offset += 4)
             {
-                NativeHandleWrapper** left = (NativeHandleWrapper**)((nint)@this + offset);
-                NativeHandleWrapper** right = (NativeHandleWrapper**)((nint)obj + offset);
+                int* left = (int*)((nint)@this + offset);
+                int* right = (int*)((nint)obj + offset);
                 if (left != right)
                 {
-                    NativeHandleWrapper* temp = *left;
+                    int temp = *left;
                     *left = *right;
                     *right = temp;
                 }
@@ -99,11 +99,11 @@ internal partial class Module1
         {
             for (int offset = 4; offset <= 12; offset += 4)
             {
-                int** left = (int**)((nint)@this + offset);
-                int** right = (int**)((nint)obj + offset);
+                int* left = (int*)((nint)@this + offset);
+                int* right = (int*)((nint)obj + offset);
                 if (left != right)
                 {
-                    int* temp = *left;
+                    int temp = *left;
                     *left = *right;
                     *right = temp;
                 }
@@ -206,10 +206,10 @@ internal partial class Module1
             NativeTree.Node* ptr = pnode;
             do
             {
-                DestroyTree(@this, *(NativeTree.Node**)((nint)ptr + 8));
+                DestroyTree(@this, (NativeTree.Node*)*(int*)((nint)ptr + 8));
                 // The next node is read before this node is released; reading it after the release
                 // further down would touch freed memory.
-                ptr = *(NativeTree.Node**)ptr;
+                ptr = (NativeTree.Node*)*(int*)ptr;
                 // The entry sits at node offset 12 and its value slot at offset 16. That slot
                 // holds begin at +4 and end at +8 with 4-byte elements, so for begin 0x2000 and
                 // end 0x200C three wrappers are released.
@@ -849,13 +849,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// ReadContext is called with 1 before UnloadStep's address is passed on; UnloadStep itself
-    /// calls it with 0.
+    /// ReadContext is called with 1 before UnloadStep is registered to run at unload; UnloadStep
+    /// itself calls it with 0. ResolveFunctionPointer takes UnloadStep's metadata token.
     /// </summary>
     internal static unsafe void RunUnloadSequence()
     {
         ReadContext(null, 1u, null);
-        ResolveFunctionPointer(&UnloadStep);
+        AddUninitializer(ResolveFunctionPointer((delegate*<void*>)((System.Action)UnloadStep).Method.MetadataToken));
     }
 
     internal static unsafe void UnloadStep()

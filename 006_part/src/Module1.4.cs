@@ -31,7 +31,7 @@ internal partial class Module1
 				// Incrementing inside a finally means an asynchronous abort cannot fall between
 				// the increment and setting flag, so OnUnloadException runs only when the counter
 				// really went up.
-				Interlocked.Increment(ref exceptionDepth);
+				Interlocked.Increment(ref activeDomainCount);
 				flag = true;
 			}
 			CallCatchBlock(pThis);

@@ -17,31 +17,35 @@ internal partial class Module1
     internal static int retryCount;
 
     [___Placed]
-    internal static @in.State currentState;
+    internal static LoadProgress.State currentState;
 
     [___Placed]
     internal static bool isInitialized;
 
     [___Placed]
-    internal static @in.State previousState;
+    internal static LoadProgress.State previousState;
 
     [___Placed]
     internal static int errorCount;
 
     [___Placed]
-    internal static @in.State pendingState;
+    internal static LoadProgress.State pendingState;
 
     [___Placed]
-    internal static @in.State defaultState;
+    internal static LoadProgress.State defaultState;
 
     [___Placed]
     internal static uint bufferSize;
 
+    /// <summary>
+    /// Blocks of delegate*&lt;void&gt; entries, kept as void*: Mono cannot compile a method that
+    /// reads or writes a field typed as a pointer to function pointers.
+    /// </summary>
     [___Placed]
-    internal static unsafe delegate*<void>* releaseCallback;
+    internal static unsafe void* releaseCallback;
 
     [___Placed]
-    internal static unsafe delegate*<void>* allocateCallback;
+    internal static unsafe void* allocateCallback;
 
     [___Placed]
     internal static unsafe void* sharedBuffer;
@@ -55,12 +59,12 @@ internal partial class Module1
     /// call. SetLastError makes the marshaler save the native last-error value after every call,
     /// which Marshal.GetLastWin32Error then returns.
     /// </summary>
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeHandleWrapper* RetainNative(NativeHandleWrapper* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern BufferIterator* TransformVector(BufferIterator* p0, double* p1, double* p2);
@@ -69,38 +73,38 @@ internal partial class Module1
     /// U1 reads the native result as a one-byte bool. Without it the marshaler would read a
     /// four-byte BOOL and pick up unrelated bytes.
     /// </summary>
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool IsRecordValid(NativeRecord* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeText* AppendText(NativeText* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeText* ConcatText(NativeText* p0, NativeText* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void DisposeText(NativeText* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* GetTextBuffer(NativeText* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern double ReadValue(NativeValue* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern double GetScaledValue(NativeValue* p0);
@@ -109,169 +113,179 @@ internal partial class Module1
     /// char is 16-bit in C#, so p1 here is a wide-character string. AppendText and the other sbyte*
     /// entries take 8-bit text instead.
     /// </summary>
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern int CompareName(NativeHandleWrapper* p0, char* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeHandleWrapper* AddObject(NativeHandleWrapper* p0, NativeHandleWrapper* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeHandleWrapper* MergeObjects(NativeHandleWrapper* p0, NativeHandleWrapper* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern char* GetRecordName(NativeRecord* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* ReallocMemory(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* FormatSource(NativeSource* p0, NativeOptions* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeRecord* ApplyFilter(NativeRecord* p0, NativeFilter* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeFilter* CreateFilter();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeHandleWrapper* SetObjectName(NativeHandleWrapper* p0, char* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeHandleWrapper* RenameObject(NativeHandleWrapper* p0, char* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void ClearRecord(NativeRecord* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void ReleaseObject(NativeHandleWrapper* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void FillMemory(void* p0, int p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetLastStatus();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern int CheckMemory(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern int CompareMemory(void* p0, void* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern int CopyMemoryRegion(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* AllocateBlock(uint p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeStream* AppendStream(NativeStream* p0, NativeStream* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void RegisterCallback(void* p0, NativeCallback* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeStream* OpenStream(NativeStream* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern int WriteBlock(void* p0, uint p1, void* p2, uint p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void FreeBlock(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void ReleaseMemory(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void CloseStream(NativeStream* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeStream* ReadStreamLine(NativeStream* p0, sbyte** p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void DestroyRecord(NativeRecord* p0);
 
     /// <summary>
-    /// There is no DllImport here, so this entry is not resolved by library name. Its unmanaged
-    /// body has to be in this image. The same applies to ReadContext, GetDefaultBuffer and
-    /// ResetContext.
+    /// There is no DllImport here, so this entry is not resolved by library name. Its body is in
+    /// this image. The same applies to ReadContext, GetDefaultBuffer and ResetContext. The
+    /// context's first 4 bytes take p1, and their previous value is returned.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int WriteContext(NativeContext2* p0, uint p1, void* p2);
+    public unsafe static int WriteContext(NativeContext2* p0, uint p1, void* p2)
+    {
+        int previous = *(int*)p0;
+        *(int*)p0 = (int)p1;
+        return previous;
+    }
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetContextStatus();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern NativeContext2* CreateContext();
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int ReadContext(NativeContext2* p0, uint p1, void* p2);
+    /// <summary>
+    /// As WriteContext; a null context is this module's own.
+    /// </summary>
+    public unsafe static int ReadContext(NativeContext2* p0, uint p1, void* p2)
+    {
+        fixed (int* own = &moduleContext)
+        {
+            return WriteContext(p0 != null ? p0 : (NativeContext2*)own, p1, p2);
+        }
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* GetDefaultBuffer();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void SetErrorMode(int p0);
@@ -280,62 +294,75 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern void ResetContext();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void SetTimeout(uint p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void LogException(string p0, Exception p1);
+    /// <summary>
+    /// Writes the message kept for a failed load, then the exception, to the error output.
+    /// </summary>
+    public static void LogException(string p0, Exception p1)
+    {
+        Console.Error.Write(p0);
+        Console.Error.WriteLine(p1);
+    }
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void LogMessage(string p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void FlushLog();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void LogNestedException(Exception p0, Exception p1);
+    /// <summary>
+    /// Writes a failure of the teardown (p1) and the exception that started it (p0).
+    /// </summary>
+    public static void LogNestedException(Exception p0, Exception p1)
+    {
+        Console.Error.WriteLine(p1);
+        Console.Error.WriteLine(p0);
+    }
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void RegisterHandler(EventHandler p0);
+    /// <summary>
+    /// The handler runs when this domain unloads or, for the default domain, when the process
+    /// exits.
+    /// </summary>
+    public static void RegisterHandler(EventHandler p0)
+    {
+        AppDomain.CurrentDomain.DomainUnload += p0;
+        AppDomain.CurrentDomain.ProcessExit += p0;
+    }
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void StartSession();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern int ValidateConfig(NativeConfig* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void ShutdownSession();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* DuplicateBlock(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* ExtendBlock(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* NewBlock();

@@ -197,7 +197,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void InitializeTestsetInterface(GcRoot* manager, NativeTestsetInterface* testset)
+    internal static unsafe void InitializeTestsetInterface(GcRoot* manager, TestsetState* testset)
     {
         try
         {
@@ -206,10 +206,9 @@ internal partial class Module1
             // wrapped, so callers can clear the test set interface by passing null.
             if (testset != null)
             {
-                // The wrapper is built with false as its second argument; whatever that flag
-                // controls (such as whether the wrapper takes ownership of the native object) is
-                // defined in TestsetInterfaceWrapper and is not visible here.
-                wrapper = new TestsetInterfaceWrapper(testset, false);
+                // The wrapper is built with false as its second argument: it does not own the
+                // native test set, so disposing it leaves the test set alone.
+                wrapper = new TestsetHandle(testset, false);
             }
             else
             {

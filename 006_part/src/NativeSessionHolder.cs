@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 
-public class NativeSessionHolder : NativeResource
+public class NativeSessionHolder : NativeHandleBase
 {
 	protected unsafe NativeSession* Session2;
 

@@ -120,6 +120,11 @@ internal class ECalSimulation : NativeHandleBase, ISimulateECal
 
 internal class TestsetHandle : NativeHandleBase, ITestsetInterface
 {
+	public unsafe TestsetHandle(TestsetState* pObj, [MarshalAs(UnmanagedType.U1)] bool bDeleteOnRelease)
+		: base(pObj, bDeleteOnRelease)
+	{
+	}
+
 	public unsafe TestsetState* GetHandle()
 	{
 		return (TestsetState*)base.Handle;
