@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Threading;
 using System.Windows.Forms;
 using KeyBoardSimulator;
 using Xunit;
@@ -38,10 +37,17 @@ public class KeyboardTests : IDisposable
 
     public void Dispose() { form.Dispose(); }
 
+    // A real message loop, as the program runs in: Application.Run pre-processes key messages
+    // (dialog keys) where DoEvents does not.
     static void Pump()
     {
         XSync(display, false);
-        for (int i = 0; i < 20; i++) { Application.DoEvents(); Thread.Sleep(5); }
+        var context = new ApplicationContext();
+        var timer = new Timer { Interval = 150 };
+        timer.Tick += (s, e) => { timer.Stop(); context.ExitThread(); };
+        timer.Start();
+        Application.Run(context);
+        timer.Dispose();
     }
 
     static void Press(params int[] keysyms)

@@ -18,4 +18,18 @@ public class MyButton:Button
 				base.TabStop=true;
 			}
 
+			/// <summary>
+			/// The arrow keys and Tab, with or without Shift, are input keys, so a message loop hands
+			/// them to KeyDown and the keyboard's navigation rather than to the form's.
+			/// </summary>
+			protected override bool IsInputKey(Keys keyData)
+			{
+				switch (keyData & ~Keys.Shift)
+				{
+					case Keys.Up: case Keys.Down: case Keys.Left: case Keys.Right: case Keys.Tab:
+						return true;
+				}
+				return base.IsInputKey(keyData);
+			}
+
 }

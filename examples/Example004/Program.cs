@@ -4,7 +4,8 @@ using KeyBoardSimulator;
 
 // A form hosting the on-screen keyboard. It prints what was entered when the front panel's OK key
 // raises FPOK and when the form closes. The "Front panel OK" button plays the device: it sends the
-// OK key message that the front-panel service would send.
+// OK key message that the front-panel service would send. The form's PageDown and PageUp play its
+// knob: one step clockwise or back.
 static class Program
 {
     [STAThread]
@@ -17,6 +18,14 @@ static class Program
         {
             var m = Message.Create(keyboard.Handle, KBSMessageFilter.WM_TS_FPKEY, IntPtr.Zero, (IntPtr)(0xAF << 16));
             Application.FilterMessage(ref m);
+        };
+        form.KeyPreview = true;
+        form.KeyDown += (s, e) =>
+        {
+            if (e.KeyCode != Keys.PageDown && e.KeyCode != Keys.PageUp) return;
+            var m = Message.Create(keyboard.Handle, KBSMessageFilter.WM_TS_FPRPG, (IntPtr)(e.KeyCode == Keys.PageDown ? 1 : -1), IntPtr.Zero);
+            Application.FilterMessage(ref m);
+            e.Handled = true;
         };
         keyboard.FPOK += (s, e) => Console.WriteLine("FPOK: " + keyboard.TextEntry);
         form.FormClosed += (s, e) => Console.WriteLine("Closed: " + keyboard.TextEntry);
