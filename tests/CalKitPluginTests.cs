@@ -50,6 +50,8 @@ public class CalKitPluginTests
         Assert.Empty(Registry.Plugins);
         Assert.Equal(batch[0], batch[1]);
         file.Dispose();
+        Assert.True(file.IsInvalid());
+        file.Dispose();
     }
 
     [Fact]

@@ -52,8 +52,8 @@ public abstract class NativeHandleBase : IDisposable
         return false;
     }
     /// <summary>
-    /// Either path frees the pointer only when it is owned and non-null; handle is not cleared
-    /// afterwards.
+    /// Either path frees the pointer only when it is owned and non-null; the dispose path then
+    /// clears handle, so a second Dispose frees nothing.
     /// </summary>
     protected virtual unsafe void DisposeCore([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
@@ -65,6 +65,7 @@ public abstract class NativeHandleBase : IDisposable
                 if (ptr != null)
                 {
                     Module1.FreeNativeRaw(ptr);
+                    this.handle = null;
                 }
             }
         }
