@@ -143,7 +143,10 @@ public class CalibrationManagerTests
         M.InitializeTestsetInterface(&root, null);
 
         Assert.False(M.IsSwitchCorrectionAvailable(&root, 1, 1, 2));
-        M.ReleaseMemory(testset);
+        var owner = new part006::TestsetHandle(testset, true);
+        owner.Dispose();
+        Assert.True(owner.IsNullHandle());
+        owner.Dispose();
     }
 
     [Fact]

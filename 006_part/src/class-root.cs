@@ -73,7 +73,8 @@ public abstract class NativeHandleBase : IDisposable
 	}
 
 	/// <summary>
-	/// The disposing path and the finalizer path release an owned pointer in the same way.
+	/// The disposing path and the finalizer path release an owned pointer in the same way; the
+	/// disposing path then clears Handle, so a second Dispose releases nothing.
 	/// </summary>
 	protected virtual unsafe void DisposeHandle([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
@@ -85,6 +86,7 @@ public abstract class NativeHandleBase : IDisposable
 				if (pObj != null)
 				{
 					Module1.ReleaseMemory(pObj);
+					Handle = null;
 				}
 			}
 		}
