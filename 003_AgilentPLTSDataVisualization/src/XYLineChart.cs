@@ -41,6 +41,7 @@ namespace Agilent.PLTS.DataVisualization
 
         private Point minPoint = new Point();
         private Point maxPoint = new Point();
+        private Point foldedPan = new Point();
 
         /// <summary> Lasso rectangle path for zooming.</summary>
         private Path lassoRectanglePath = new Path();
@@ -256,9 +257,11 @@ namespace Agilent.PLTS.DataVisualization
             Rect originalminmaxXY = new Rect(this.minPoint, this.maxPoint);
             // Pan, a fraction of the range, is folded into minPoint and maxPoint, so afterwards
             // they hold the shown range while its width and height stay the same. E.g. X 0..100
-            // with Pan.X 0.1 becomes -10..90.
-            this.minPoint.Offset(-originalminmaxXY.Width * this.panZoomCalculator.Pan.X, 
-                                      originalminmaxXY.Height * this.panZoomCalculator.Pan.Y);
+            // with Pan.X 0.1 becomes -10..90. Only the pan not folded in yet is applied, so later
+            // calls keep the range where it is.
+            this.minPoint.Offset(-originalminmaxXY.Width * (this.panZoomCalculator.Pan.X - this.foldedPan.X), 
+                                      originalminmaxXY.Height * (this.panZoomCalculator.Pan.Y - this.foldedPan.Y));
+            this.foldedPan = this.panZoomCalculator.Pan;
             this.maxPoint = this.minPoint;
             this.maxPoint.Offset(originalminmaxXY.Width, originalminmaxXY.Height);
 
@@ -538,12 +541,12 @@ namespace Agilent.PLTS.DataVisualization
             textValue.FontSize = (double)textFontManager.LabelFontSize;
 
             double x_Step = 0;
-            if (primitiveList.Count > 0)
+            if (primitiveList.Count > 0 && primitiveList[0].Points.Count > 1)
             { 
                 ChartPrimitive primitive = primitiveList[0];
                 double[] xData = primitive.XData;
-                // The X step comes from the first primitive's first two X values, so that
-                // primitive must hold at least two points.
+                // The X step comes from the first primitive's first two X values; with fewer
+                // points it stays 0.
                 x_Step = xData[1] - xData[0];
             }
 
