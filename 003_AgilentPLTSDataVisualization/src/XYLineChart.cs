@@ -217,25 +217,24 @@ namespace Agilent.PLTS.DataVisualization
             // Font sizes follow the plot canvas size. Existing text is resized here, and text
             // created later picks up the current sizes.
             textFontManager.UpdateFontScale(new Size(clippedPlotCanvas.ActualWidth, clippedPlotCanvas.ActualHeight));
-            titleBox.FontSize = (double) textFontManager.TitleFontSize;
+            titleBox.FontSize = textFontManager.TitleFontSize;
             foreach ( var item in textCanvas.Children)
             {
                 if (item is TextBlock)
                 {
                     TextBlock textValue = item as TextBlock;
-                    textValue.FontSize = (double)textFontManager.LabelFontSize;
+                    textValue.FontSize = textFontManager.LabelFontSize;
                 }
             }
-            this.traceLabelPanel.FontSize = (double)textFontManager.LabelFontSize;
+            this.traceLabelPanel.FontSize = textFontManager.LabelFontSize;
             foreach (var item in markerLabelMap.Values)
             {
                 if(null != item)
                 {
-                    TextBlock textValue = item as TextBlock;
-                    textValue.FontSize = (double)textFontManager.MarkerFontSize;
+                    item.FontSize = textFontManager.MarkerFontSize;
                 }
             }
-            this.markerReadoutCtrl.FontSize = (double)textFontManager.LabelFontSize;
+            this.markerReadoutCtrl.FontSize = textFontManager.LabelFontSize;
         }
 
         /// <summary> Resize the plot </summary>
@@ -327,7 +326,7 @@ namespace Agilent.PLTS.DataVisualization
                             path.StrokeDashArray = new DoubleCollection(new double[] { 2.0, 2.0 });
                         }
                     }
-                    path.Data = pathGeometry as Geometry;
+                    path.Data = pathGeometry;
                     path.Clip = this.chartClip;
 
                     // render shape
@@ -392,7 +391,7 @@ namespace Agilent.PLTS.DataVisualization
                 Point transformedMarkerPoint = this.shapeTransform.Transform(markerPoint);
                 TextBlock label = new TextBlock();
                 label.FontWeight = FontWeights.Black;
-                label.FontSize = (double)textFontManager.MarkerFontSize;
+                label.FontSize = textFontManager.MarkerFontSize;
 
 
                 label.Text = marker.Label;
@@ -538,7 +537,7 @@ namespace Agilent.PLTS.DataVisualization
 
             // Draw the X Axis Labels - start/center/end
             TextBlock textValue = new TextBlock();
-            textValue.FontSize = (double)textFontManager.LabelFontSize;
+            textValue.FontSize = textFontManager.LabelFontSize;
 
             double x_Step = 0;
             if (primitiveList.Count > 0 && primitiveList[0].Points.Count > 1)
@@ -560,7 +559,7 @@ namespace Agilent.PLTS.DataVisualization
             textCanvas.Children.Add(textValue);
 
             textValue = new TextBlock();
-            textValue.FontSize = (double)textFontManager.LabelFontSize;
+            textValue.FontSize = textFontManager.LabelFontSize;
             // The center label shows the per-division width x_Delta, not the center X value.
             textValue.Text = ChartUtilities.FormatXAxisCenterLabelText(x_Delta, this.XUnit);
             textValue.Foreground = AxisTextForegroundBrush;
@@ -570,7 +569,7 @@ namespace Agilent.PLTS.DataVisualization
             textCanvas.Children.Add(textValue);
 
             textValue = new TextBlock();
-            textValue.FontSize = (double)textFontManager.LabelFontSize;
+            textValue.FontSize = textFontManager.LabelFontSize;
             textValue.Text = ChartUtilities.FormatXAxisEndLabelText(maxX, this.XUnit);
             textValue.Foreground = AxisTextForegroundBrush;
             textValue.Measure(size);
@@ -589,7 +588,7 @@ namespace Agilent.PLTS.DataVisualization
                 commonLineGeometry.Segments.Add(new LineSegment(from, false));
                 commonLineGeometry.Segments.Add(new LineSegment(to, true));
                 double value = minY + i * y_Delta;
-                textValue = new TextBlock { FontSize = (double)textFontManager.LabelFontSize };
+                textValue = new TextBlock { FontSize = textFontManager.LabelFontSize };
                 textValue.Text = ChartUtilities.FormatYAxisLabelText(value);
                 textValue.Foreground = AxisTextForegroundBrush;
                 textValue.Measure(size);
@@ -604,7 +603,7 @@ namespace Agilent.PLTS.DataVisualization
 
             // Draw the Y Axis Labels - End value and Y Unit
             textValue = new TextBlock();
-            textValue.FontSize = (double)textFontManager.LabelFontSize;
+            textValue.FontSize = textFontManager.LabelFontSize;
             // The top Y label shows the per-division height y_Delta together with the unit.
             textValue.Text = ChartUtilities.FormatYAxisTopLabelText(y_Delta, this.YUnit);
             textValue.Foreground = AxisTextForegroundBrush;
