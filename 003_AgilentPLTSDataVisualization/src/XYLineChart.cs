@@ -524,15 +524,15 @@ namespace Agilent.PLTS.DataVisualization
             // All gridlines share one figure. Each line is an unstroked move to its start followed
             // by a stroked segment. E.g. width 500 with 10 grids draws 11 lines 50 px apart, both
             // edges included.
-            var commonLineGeometry = new PathFigure();
+            var gridLinesFigure = new PathFigure();
 
             for (int i = 0; i <= this.NumberOfVerticalGrids; i++)
             {
                 double ithOffset = i * verticalGridStepSize;
                 Point from = new Point(ithOffset, size.Height);
                 Point to = new Point(ithOffset, 0);
-                commonLineGeometry.Segments.Add(new LineSegment(from, false));
-                commonLineGeometry.Segments.Add(new LineSegment(to, true));
+                gridLinesFigure.Segments.Add(new LineSegment(from, false));
+                gridLinesFigure.Segments.Add(new LineSegment(to, true));
             }
 
             // Draw the X Axis Labels - start/center/end
@@ -585,8 +585,8 @@ namespace Agilent.PLTS.DataVisualization
                 double ithOffset = i * horizontalGridStepSize;
                 Point from = new Point(0, ithOffset);
                 Point to = new Point(size.Width, ithOffset);
-                commonLineGeometry.Segments.Add(new LineSegment(from, false));
-                commonLineGeometry.Segments.Add(new LineSegment(to, true));
+                gridLinesFigure.Segments.Add(new LineSegment(from, false));
+                gridLinesFigure.Segments.Add(new LineSegment(to, true));
                 double value = minY + i * y_Delta;
                 textValue = new TextBlock { FontSize = textFontManager.LabelFontSize };
                 textValue.Text = ChartUtilities.FormatYAxisLabelText(value);
@@ -613,14 +613,14 @@ namespace Agilent.PLTS.DataVisualization
             textCanvas.Children.Add(textValue);
 
             // establish the path geometry for gridlines
-            Path commonPath = new Path();
-            commonPath.Stroke = GridLineBrush;
-            PathGeometry commonGeometry = new PathGeometry(new PathFigure[] { commonLineGeometry });
+            Path gridLinesPath = new Path();
+            gridLinesPath.Stroke = GridLineBrush;
+            PathGeometry gridLinesGeometry = new PathGeometry(new PathFigure[] { gridLinesFigure });
             // The inverse cancels any RenderTransform on the text canvas, so gridlines stay in
             // canvas pixels.
-            commonGeometry.Transform = textCanvas.RenderTransform.Inverse as Transform;
-            commonPath.Data = commonGeometry;
-            textCanvas.Children.Add(commonPath);
+            gridLinesGeometry.Transform = textCanvas.RenderTransform.Inverse as Transform;
+            gridLinesPath.Data = gridLinesGeometry;
+            textCanvas.Children.Add(gridLinesPath);
         }
 
         /// <summary> This parameter is the title for demo control. </summary>
@@ -746,9 +746,9 @@ namespace Agilent.PLTS.DataVisualization
 
             // Set Moving flag if hitting marker.
             HitTestParameters hitParams = new PointHitTestParameters(eventPoint);
-            // The hit test runs before the zoom check because MyHitTestResult may set Moving. A
+            // The hit test runs before the zoom check because MarkerHitTestResult may set Moving. A
             // lasso starts only when no marker was grabbed.
-            VisualTreeHelper.HitTest(this, null, MyHitTestResult, hitParams);
+            VisualTreeHelper.HitTest(this, null, MarkerHitTestResult, hitParams);
 
             if (!this.markerMoveHelper.Moving && !this.panZoomCalculator.IsZooming)
             {
@@ -763,13 +763,13 @@ namespace Agilent.PLTS.DataVisualization
         {
             Marker marker = markerList.Find(s => s.Index == markerIndex);
 
-            List<MarkerData> SpecifiedMarkerDataList = new List<MarkerData>();
+            List<MarkerData> specifiedMarkerDataList = new List<MarkerData>();
             // The readout goes into a fresh list, so the shared markerDataList shown in the
             // readout panel is untouched. One Y value is returned per MarkerData produced.
             ChartUtilities.CalculateAllMarkerReadout(this.XUnit, this.YUnit, new List<Marker>() { marker }, 
-                this.primitiveList, SpecifiedMarkerDataList);
+                this.primitiveList, specifiedMarkerDataList);
             List<double> readout = new List<double>();
-            foreach (MarkerData markerData in SpecifiedMarkerDataList)
+            foreach (MarkerData markerData in specifiedMarkerDataList)
             {
                 readout.Add(markerData.YVal);
             }
@@ -901,7 +901,7 @@ namespace Agilent.PLTS.DataVisualization
         /// <summary> Overrideable hit testing callback.</summary>
         /// <param name="result"> Output hit[ test results. </param>
         /// <returns> Hit test behavior. </returns>
-        private HitTestResultBehavior MyHitTestResult(HitTestResult result)
+        private HitTestResultBehavior MarkerHitTestResult(HitTestResult result)
         {
             // Only hit markers when marker is NOT locked.
             if (result.VisualHit is Path && !this.LockAllMarkers)
@@ -986,9 +986,9 @@ namespace Agilent.PLTS.DataVisualization
                 this.activeMarker = this.markerList[this.markerList.Count - 1];
 
             MarkerSetAtWnd setAtWnd = new MarkerSetAtWnd(this.activeMarker.XPos, this.XUnit, this.markerReadoutDigits);
-            bool? bResult = setAtWnd.ShowDialog();
+            bool? dialogResult = setAtWnd.ShowDialog();
 
-            if (bResult == true && bResult.HasValue)
+            if (dialogResult == true && dialogResult.HasValue)
             {
                 // Restrict XPos in MIN/MAX.
                 double xPos = setAtWnd.MarkerXPos;
