@@ -25,7 +25,7 @@ namespace Agilent.PLTS.DataVisualization
             stackPanelIndex.Children.Clear();
             stackPanelValue.Children.Clear();
 
-            List<MarkerData> result;
+            List<MarkerData> markerEntries;
             // Only marker indices 1 to 9 are shown, in ascending order; entries with any other
             // index are never listed.
             for (int index = 1; index < 10; index++)
@@ -33,7 +33,7 @@ namespace Agilent.PLTS.DataVisualization
                 if (markerDataList.Exists(s => s.MarkerIndex == index))
                 {
                     // Each marker index corresponds to an X position with one or more Y positions.
-                    result = markerDataList.FindAll(s => s.MarkerIndex == index);
+                    markerEntries = markerDataList.FindAll(s => s.MarkerIndex == index);
 
                     // Add index:X
                     string indexString = string.Format("{0}:X", index);
@@ -42,19 +42,19 @@ namespace Agilent.PLTS.DataVisualization
                     AddXIndexDataToPanel(indexString);
 
                     // Add marker X value.
-                    string sXValue = ChartUtilities.FormatMarkerReadout(result[0].XPos, result[0].XUnit, markerReadoutDigits);
-                    AddValueDataToPanel(sXValue);
+                    string xValueText = ChartUtilities.FormatMarkerReadout(markerEntries[0].XPos, markerEntries[0].XUnit, markerReadoutDigits);
+                    AddValueDataToPanel(xValueText);
 
                     // Add marker Y values.
-                    foreach (MarkerData mdata in result)
+                    foreach (MarkerData markerData in markerEntries)
                     {
                         indexString = string.Format("{0}:Y", index);
                         // One Y row per entry, coloured like its trace, so a marker over three
                         // traces gives one X row and three Y rows.
-                        AddYIndexDataToPanel(indexString, mdata.TraceColor);
+                        AddYIndexDataToPanel(indexString, markerData.TraceColor);
 
-                        string sYValue = ChartUtilities.FormatMarkerReadout(mdata.YVal, mdata.YUnit, markerReadoutDigits);
-                        AddValueDataToPanel(sYValue);
+                        string yValueText = ChartUtilities.FormatMarkerReadout(markerData.YVal, markerData.YUnit, markerReadoutDigits);
+                        AddValueDataToPanel(yValueText);
                     }
                 }
             }

@@ -8,11 +8,11 @@ namespace Agilent.PLTS.DataVisualization
     /// </summary>
     public partial class MarkerSetAtWnd : Window
     {
-        public MarkerSetAtWnd(double xPos, string xunit, int markerReadoutDigits)
+        public MarkerSetAtWnd(double xPos, string xUnit, int markerReadoutDigits)
         {
             InitializeComponent();
 
-            textBlockXUnit.Text = xunit;
+            textBlockXUnit.Text = xUnit;
             // With three digits the format is "F3", so 1.5 is shown as "1.500".
             string format = string.Format("F{0}", markerReadoutDigits);
             textBoxMarkerPos.Text = xPos.ToString(format);

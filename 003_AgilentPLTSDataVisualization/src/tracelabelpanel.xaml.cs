@@ -26,9 +26,9 @@ namespace Agilent.PLTS.DataVisualization
 
             for (int i = 0; i < primitiveList.Count; i++)
             {
-                ChartPrimitive cp = primitiveList[i];
-                TextBlock tblk = CreateTextBlockWithTextAndColor(cp.Label, cp.Color);
-                stackPanelTraceLabels.Children.Add(tblk);
+                ChartPrimitive primitive = primitiveList[i];
+                TextBlock label = CreateTextBlockWithTextAndColor(primitive.Label, primitive.Color);
+                stackPanelTraceLabels.Children.Add(label);
             }
         }
 
