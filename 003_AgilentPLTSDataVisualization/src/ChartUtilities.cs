@@ -17,11 +17,11 @@ namespace Agilent.PLTS.DataVisualization
         /// </summary>
         public static Brush CreateHatch50(Color color, Size size)
         {
-            double w = size.Width / 2;
-            double h = size.Height / 2;
+            double cellWidth = size.Width / 2;
+            double cellHeight = size.Height / 2;
             GeometryGroup cells = new GeometryGroup();
-            cells.Children.Add(new RectangleGeometry(new Rect(0, 0, w, h)));
-            cells.Children.Add(new RectangleGeometry(new Rect(w, h, w, h)));
+            cells.Children.Add(new RectangleGeometry(new Rect(0, 0, cellWidth, cellHeight)));
+            cells.Children.Add(new RectangleGeometry(new Rect(cellWidth, cellHeight, cellWidth, cellHeight)));
 
             DrawingGroup tile = new DrawingGroup();
             // The clear square gives the tile its full size.
@@ -45,13 +45,13 @@ namespace Agilent.PLTS.DataVisualization
         {
             double minY = double.MaxValue;
             double maxY = double.MinValue;
-            foreach (bool all in new bool[] { false, true })
+            foreach (bool allPoints in new bool[] { false, true })
             {
                 foreach (ChartPrimitive primitive in primitives)
                 {
                     foreach (Point p in primitive.Points)
                     {
-                        if (all || (p.X >= minX && p.X <= maxX))
+                        if (allPoints || (p.X >= minX && p.X <= maxX))
                         {
                             minY = Math.Min(minY, p.Y);
                             maxY = Math.Max(maxY, p.Y);
@@ -118,9 +118,9 @@ namespace Agilent.PLTS.DataVisualization
                         int i = 1;
                         while (points[i].X < x)
                             i++;
-                        Point a = points[i - 1];
-                        Point b = points[i];
-                        y = a.Y + (b.Y - a.Y) * (x - a.X) / (b.X - a.X);
+                        Point before = points[i - 1];
+                        Point after = points[i];
+                        y = before.Y + (after.Y - before.Y) * (x - before.X) / (after.X - before.X);
                     }
 
                     result.Add(new MarkerData
