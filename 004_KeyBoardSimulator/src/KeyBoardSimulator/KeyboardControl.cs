@@ -108,7 +108,7 @@ namespace KeyBoardSimulator
         #endregion
 
         #region Private Variables
-        private int m_RPGAverage = 0;
+        private int m_RPGStepCount = 0;
         private System.Windows.Forms.Button _CursorLeft_Button;
         private System.Windows.Forms.Button _CursorRight_Button;
         private System.Windows.Forms.Button _selectAll_Button;
@@ -1622,28 +1622,27 @@ namespace KeyBoardSimulator
         public void HandleRPG(int wParam, int lParam)
         {
             MyButton focusButton = FindFocus();
-            int average = wParam;
             if (focusButton!=null)
             {
-                if (average> 0)
+                if (wParam > 0)
                 {
-                    m_RPGAverage = (Math.Max (1, m_RPGAverage = m_RPGAverage + 1));
+                    m_RPGStepCount = Math.Max (1, m_RPGStepCount + 1);
 
                 }
-                else if (average < 0)
+                else if (wParam < 0)
                 {
-                    m_RPGAverage = (Math.Min (-1, m_RPGAverage = m_RPGAverage - 1));
+                    m_RPGStepCount = Math.Min (-1, m_RPGStepCount - 1);
                 }
 
                 // The count resets after each move, so every further move needs four more steps.
-                if (m_RPGAverage >=4)
+                if (m_RPGStepCount >=4)
                 {
-                    m_RPGAverage = 0;
+                    m_RPGStepCount = 0;
                     On_Move_Right(focusButton);
                 }
-                else if (m_RPGAverage <= -4)
+                else if (m_RPGStepCount <= -4)
                 {
-                    m_RPGAverage = 0;
+                    m_RPGStepCount = 0;
                     On_Move_Left(focusButton);
                 }
             }
