@@ -1521,10 +1521,8 @@ namespace KeyBoardSimulator
         {
             System.Console.OpenStandardOutput();
             System.Console.WriteLine("In AddText: " + str);
-            string tempStr;
             int tempLength;
             int tempStart;
-            tempStr = textBox1.SelectedText;
             tempLength = textBox1.SelectionLength;
             tempStart = textBox1.SelectionStart;
             // The removal must come before the insert. With nothing selected, tempLength is 0 and
@@ -1653,8 +1651,7 @@ namespace KeyBoardSimulator
         /// </summary>
         public void HandleFPOK()
         {
-            EventArgs e = new EventArgs();
-            this.OnFPOK(e); 
+            this.OnFPOK(new EventArgs());
         }
 
         /// <summary>
@@ -1666,7 +1663,7 @@ namespace KeyBoardSimulator
             MyButton focusButton = null;
             for(int i=0;i<m_allButtons.Length;i++)
             {
-                if (m_allButtons[i].Focused == true)
+                if (m_allButtons[i].Focused)
                 {
                     focusButton = m_allButtons[i];
                     break;
