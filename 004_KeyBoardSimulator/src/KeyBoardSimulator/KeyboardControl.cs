@@ -1394,10 +1394,9 @@ namespace KeyBoardSimulator
         private void On_Move_Right(object sender)
         {
             MyButton button = (MyButton) sender;
-            string name = button.Name;
             // The position comes from the button's name, not its place on screen, so renaming a
             // key changes where navigation goes.
-            int index = System.Convert.ToInt32(name.Substring(1)) - 1;
+            int index = System.Convert.ToInt32(button.Name.Substring(1)) - 1;
 
             button.BackColor = SystemColors.Control;
 
@@ -1410,8 +1409,7 @@ namespace KeyBoardSimulator
         private void On_Move_Left(object sender)
         {
             MyButton button = (MyButton) sender;
-            string name = button.Name;
-            int index = System.Convert.ToInt32(name.Substring(1)) - 1;
+            int index = System.Convert.ToInt32(button.Name.Substring(1)) - 1;
 
             button.BackColor = SystemColors.Control;
 
@@ -1424,8 +1422,7 @@ namespace KeyBoardSimulator
         private void On_Move_Up(object sender)
         {
             MyButton button = (MyButton) sender;
-            string name = button.Name;
-            int index = System.Convert.ToInt32(name.Substring(1)) - 1;
+            int index = System.Convert.ToInt32(button.Name.Substring(1)) - 1;
 
             button.BackColor = SystemColors.Control;
 
@@ -1440,8 +1437,7 @@ namespace KeyBoardSimulator
         private void On_Move_Down(object sender)
         {
             MyButton button = (MyButton) sender;
-            string name = button.Name;
-            int index = System.Convert.ToInt32(name.Substring(1)) - 1;
+            int index = System.Convert.ToInt32(button.Name.Substring(1)) - 1;
 
             button.BackColor = SystemColors.Control;
             // Down from the bottom row (indexes 52 to 64) wraps to the top row. For example, index
