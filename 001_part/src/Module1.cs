@@ -26,12 +26,12 @@ internal partial class Module1
 	[DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe Handle8* MergeSessions(Handle8* target, Handle8* source);
+	public static extern unsafe SessionPointer* MergeSessions(SessionPointer* target, SessionPointer* source);
 
 	[DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void CloseSession(Handle8* target);
+	public static extern unsafe void CloseSession(SessionPointer* target);
 
 	internal static unsafe PluginHost* CachedPluginHost;
 

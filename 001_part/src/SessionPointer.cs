@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 /// Size = 4 fixes the struct at four bytes for native interop.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct Handle8
+internal struct SessionPointer
 {
-    public static unsafe void AssignPointers(Handle8* target, Handle8* source)
+    public static unsafe void AssignPointers(SessionPointer* target, SessionPointer* source)
     {
         Module1.MergeSessions(target, source);
     }
-    public static unsafe void ReleasePointer(Handle8* target)
+    public static unsafe void ReleasePointer(SessionPointer* target)
     {
         Module1.CloseSession(target);
     }
