@@ -22,8 +22,8 @@ public class CalKitPluginTests
     [Fact]
     public unsafe void PluginsLoadTakeTheEnvironmentAndCloseThroughTheSharedHost()
     {
-        SafeCalKitHandle plugins = SafeCalKitHandle._Deleted;
-        Assert.Same(plugins, SafeCalKitHandle._Deleted);
+        SafeCalKitHandle plugins = SafeCalKitHandle.Instance;
+        Assert.Same(plugins, SafeCalKitHandle.Instance);
         PluginHost* host = plugins.GetHandle();
         Registry.Plugins.Clear();
 
@@ -64,13 +64,13 @@ public class CalKitPluginTests
             File.Copy(typeof(TestCalKitFormat).Assembly.Location, Path.Combine(folder, "Tests.dll"));
             File.WriteAllText(Path.Combine(folder, "readme.txt"), "not an assembly");
             Registry.Plugins.Clear();
-            Assert.True(SafeCalKitHandle._Deleted.LoadFromDirectory(folder));
+            Assert.True(SafeCalKitHandle.Instance.LoadFromDirectory(folder));
             Assert.Single(Registry.Plugins, p => p.GetType().FullName == typeof(TestCalKitFormat).FullName);
 
             // A .dll that is no assembly makes the folder fail, the others still load.
             File.WriteAllText(Path.Combine(folder, "broken.dll"), "not an assembly");
             Registry.Plugins.Clear();
-            Assert.False(SafeCalKitHandle._Deleted.LoadFromDirectory(folder));
+            Assert.False(SafeCalKitHandle.Instance.LoadFromDirectory(folder));
             Assert.Single(Registry.Plugins);
         }
         finally
@@ -83,7 +83,7 @@ public class CalKitPluginTests
     [Fact]
     public unsafe void MissingPathsAndNullRecordsAddNothing()
     {
-        SafeCalKitHandle plugins = SafeCalKitHandle._Deleted;
+        SafeCalKitHandle plugins = SafeCalKitHandle.Instance;
         Registry.Plugins.Clear();
         string missing = Path.Combine(Path.GetTempPath(), "calkit-missing-" + Guid.NewGuid().ToString("N"));
         Assert.False(plugins.LoadFromAssembly(missing + ".dll"));

@@ -19,7 +19,7 @@ public sealed partial class SafeCalKitHandle : NativeHandleBase
     /// <summary>
     /// Returns one lazily created instance shared by every caller.
     /// </summary>
-    static public SafeCalKitHandle _Deleted { get { return InstanceHolder.Instance; } }
+    static public SafeCalKitHandle Instance { get { return InstanceHolder.Instance; } }
     [return: MarshalAs(UnmanagedType.U1)]
     public bool LoadFromAssembly(System.String path)
     {

@@ -8,7 +8,7 @@ static class Program
 {
     static unsafe void Main(string[] args)
     {
-        SafeCalKitHandle plugins = SafeCalKitHandle._Deleted;
+        SafeCalKitHandle plugins = SafeCalKitHandle.Instance;
         bool loaded = Directory.Exists(args[0]) ? plugins.LoadFromDirectory(args[0]) : plugins.LoadFromAssembly(args[0]);
         Console.WriteLine("Loaded from {0}: {1}", args[0], loaded);
         foreach (ICalKitFileFormat plugin in CalKitFilePlugins.Instance.Plugins)
