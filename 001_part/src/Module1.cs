@@ -46,7 +46,7 @@ internal partial class Module1
 
 	internal static unsafe void LaunchDialog(DialogHandle* dialog, [MarshalAs(UnmanagedType.U1)] bool modal, WindowStartupLocation location)
 	{
-		IntPtr owner = new IntPtr((void*)dialog);
+		IntPtr owner = new IntPtr(dialog);
 		CalKitEditorDialogInterface.LaunchMainDialog(owner, modal, location);
 	}
 
@@ -73,7 +73,7 @@ internal partial class Module1
 				// success the host owns it.
 				if (!constructed)
 				{
-					FreeNativeRaw((void*)memory);
+					FreeNativeRaw(memory);
 				}
 			}
 			// If allocation returned null, null is cached and the next call tries again.
@@ -97,7 +97,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool AddPlugin(PluginHost* host, PluginRecord* record, [MarshalAs(UnmanagedType.U1)] bool flag)
+	internal static unsafe bool AddPlugin(PluginHost* host, PluginRecord* record, [MarshalAs(UnmanagedType.U1)] bool owns)
 	{
 		// A null record adds nothing and reports false to the native caller.
 		if (record == null)
@@ -105,7 +105,7 @@ internal partial class Module1
 			return false;
 		}
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)host);
-		((CalKitFilePlugins)handle.Target).Plugins.Add((ICalKitFileFormat)new CalKitFile(record, flag));
+		((CalKitFilePlugins)handle.Target).Plugins.Add(new CalKitFile(record, owns));
 		return true;
 	}
 
