@@ -39,16 +39,16 @@ public class CalKitPluginTests
         Registry.ExecutionEnvironment = PluginHost.EMExecutionEnvironment.Standalone;
         Assert.Equal(PluginHost.EMExecutionEnvironment.Standalone, part001::Module1.GetExecutionEnvironment(host));
 
-        // The native host keeps the record in its batch, 4 bytes into the host.
+        // The native host keeps the record in its record list, 4 bytes into the host.
         int* storage = (int*)part001::Module1.AllocateNative(8);
         storage[0] = (int)record;
-        int* batch = (int*)((byte*)host + 4);
-        batch[0] = (int)storage;
-        batch[1] = (int)(storage + 1);
-        batch[2] = (int)(storage + 2);
+        int* list = (int*)((byte*)host + 4);
+        list[0] = (int)storage;
+        list[1] = (int)(storage + 1);
+        list[2] = (int)(storage + 2);
         plugins.Close();
         Assert.Empty(Registry.Plugins);
-        Assert.Equal(batch[0], batch[1]);
+        Assert.Equal(list[0], list[1]);
         file.Dispose();
         Assert.True(file.IsInvalid());
         file.Dispose();

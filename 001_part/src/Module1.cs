@@ -17,10 +17,10 @@ internal partial class Module1
 	public static extern unsafe void FreeNativeRaw(void* memory);
 
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe void ClearBatch(BatchHandle* batch)
+	public static unsafe void ClearPluginRecords(PluginRecordList* list)
 	{
 		// Empties the list as a vector's clear does: end goes back to begin, the storage stays.
-		*(int*)((byte*)batch + 4) = *(int*)batch;
+		*(int*)((byte*)list + 4) = *(int*)list;
 	}
 
 	[DllImport("nativert", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
@@ -37,7 +37,7 @@ internal partial class Module1
 
 	internal static unsafe PluginHost* InitializePluginHost(PluginHost* host, CalKitFilePlugins plugins)
 	{
-		// The handle slot at +0, then an empty batch: null begin, end and capacity.
+		// The handle slot at +0, then an empty record list: null begin, end and capacity.
 		int* slots = (int*)host;
 		slots[0] = (int)GCHandle.ToIntPtr(GCHandle.Alloc(plugins));
 		slots[1] = slots[2] = slots[3] = 0;
@@ -113,8 +113,8 @@ internal partial class Module1
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)host);
 		((CalKitFilePlugins)handle.Target).Plugins.Clear();
-		// The batch state lives 4 bytes into the host, right after the handle slot, so managed and
+		// The record list lives 4 bytes into the host, right after the handle slot, so managed and
 		// native plugin lists are cleared together.
-		ClearBatch((BatchHandle*)((byte*)host + 4));
+		ClearPluginRecords((PluginRecordList*)((byte*)host + 4));
 	}
 }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The native plugin host, 32 bytes: the GCHandle of the shared CalKitFilePlugins object as a
-/// 4-byte value at +0, then the native plugin batch at +4.
+/// 4-byte value at +0, then the native plugin record list at +4.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 32)]
 [NativeCppClass]

@@ -7,6 +7,6 @@ using System.Runtime.InteropServices;
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 12)]
 [NativeCppClass]
-internal struct BatchHandle
+internal struct PluginRecordList
 {
 }
