@@ -5,7 +5,7 @@ using CalKitEditor;
 using part001::CalKitEditor;
 using Xunit;
 using CalKitFile = part001::CalKitFile;
-using DialogHandle = part001::DialogHandle;
+using OwnerWindow = part001::OwnerWindow;
 using PluginHost = part001::PluginHost;
 using PluginRecord = part001::PluginRecord;
 using SafeCalKitHandle = part001::SafeCalKitHandle;
@@ -100,7 +100,7 @@ public class CalKitPluginTests
         Console.SetOut(output);
         try
         {
-            part001::Module1.LaunchDialog((DialogHandle*)0x1234, false, WindowStartupLocation.CenterOwner);
+            part001::Module1.LaunchDialog((OwnerWindow*)0x1234, false, WindowStartupLocation.CenterOwner);
         }
         finally
         {

@@ -44,9 +44,9 @@ internal partial class Module1
 		return host;
 	}
 
-	internal static unsafe void LaunchDialog(DialogHandle* dialog, [MarshalAs(UnmanagedType.U1)] bool modal, WindowStartupLocation location)
+	internal static unsafe void LaunchDialog(OwnerWindow* ownerWindow, [MarshalAs(UnmanagedType.U1)] bool modal, WindowStartupLocation location)
 	{
-		IntPtr owner = new IntPtr(dialog);
+		IntPtr owner = new IntPtr(ownerWindow);
 		CalKitEditorDialogInterface.LaunchMainDialog(owner, modal, location);
 	}
 

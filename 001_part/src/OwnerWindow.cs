@@ -6,6 +6,6 @@ using System.Runtime.InteropServices;
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 1)]
 [NativeCppClass]
-internal struct DialogHandle
+internal struct OwnerWindow
 {
 }
