@@ -47,8 +47,6 @@ internal class Module1
   internal static string ParseSegmentName(string cktIn, [In][Out] ref int[] physical, [In][Out] ref string[] logical)
   {
     int[] numArray;
-    int[] numArray1;
-    string[] strArray;
     string cktOut = null;
     string cktOut1 = null;
     if (cktIn == null)
@@ -85,18 +83,14 @@ internal class Module1
       // "b2/a1,1" gives "S2_1", physical {2,1}, logical {"S"}.
       if (logical[0] == "B" && logical[1] == "A")
       {
-        numArray1 = physical;
-        if (numArray1[1] == numArray1[2])
+        if (physical[1] == physical[2])
         {
-          strArray = new string[] { "S" };
-          logical = strArray;
-          strArray[0] = "S";
+          logical = new string[] { "S" };
           numArray = physical;
           int num = numArray[0];
           int num1 = numArray[1];
-          int[] numArray2 = new int[2];
-          physical = numArray2;
-          numArray2[0] = num;
+          physical = new int[2];
+          physical[0] = num;
           physical[1] = num1;
           return new StringBuilder().Append(new StringBuilder().Append("S").Append(num).ToString()).Append("_").Append(num1).ToString();
         }
