@@ -4,53 +4,50 @@ using System.Runtime.InteropServices;
 using System.Security;
 using Agilent.CTD.Calibration;
 
-using ___PlacedAttribute = System.Runtime.CompilerServices.FixedAddressValueTypeAttribute;
-
 internal partial class Module1
 {
     /// <summary>
     /// Each static marked this way stays at one address for the life of the process, so native code
-    /// can keep a pointer to it across garbage collections. The alias only shortens
-    /// FixedAddressValueTypeAttribute.
+    /// can keep a pointer to it across garbage collections.
     /// </summary>
-    [___Placed]
+    [FixedAddressValueType]
     internal static int retryCount;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static LoadProgress.State currentState;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static bool isInitialized;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static LoadProgress.State previousState;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static int errorCount;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static LoadProgress.State pendingState;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static LoadProgress.State defaultState;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static uint bufferSize;
 
     /// <summary>
     /// Blocks of delegate*&lt;void&gt; entries, kept as void*: Mono cannot compile a method that
     /// reads or writes a field typed as a pointer to function pointers.
     /// </summary>
-    [___Placed]
+    [FixedAddressValueType]
     internal static unsafe void* releaseCallback;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static unsafe void* allocateCallback;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static unsafe void* sharedBuffer;
 
-    [___Placed]
+    [FixedAddressValueType]
     internal static int sessionId;
 
     /// <summary>

@@ -6,11 +6,10 @@ using Agilent.CTD.Calibration;
 internal partial class Module1
 {
     /// <summary>
-    /// Severity passed with every "Unexpected error" entry logged by these exports; the numeric
-    /// value is cast directly into the enumeration, so changing it changes the severity of every
-    /// such report.
+    /// Severity passed with every "Unexpected error" entry logged by these exports; changing it
+    /// changes the severity of every such report.
     /// </summary>
-    private const ErrorEnumeration UnexpectedErrorSeverity = (ErrorEnumeration)1;
+    private const ErrorEnumeration UnexpectedErrorSeverity = ErrorEnumeration.Error;
 
     internal static unsafe void SetVnaSystem(GcRoot* manager, ObjectRoot* vnaSystem)
     {
