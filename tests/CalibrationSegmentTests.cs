@@ -15,12 +15,12 @@ public class CalibrationSegmentTests
 
     private static unsafe NativeLine* Line(int* slot, params double[][] segments)
     {
-        NativeLine* line = M.AllocB0((NativeLine*)slot);
+        NativeLine* line = M.AllocLine((NativeLine*)slot);
         int point = 0;
         foreach (double[] s in segments)
         {
             M.AllocSegment((NativeSegment*)&point, s[0], s[1], (int)s[2]);
-            M.ApplyToB0(line, (NativeSegment*)&point);
+            M.AddLineSegment(line, (NativeSegment*)&point);
             M.FreeSegment((NativeSegment*)&point);
         }
         return line;
@@ -37,7 +37,7 @@ public class CalibrationSegmentTests
         int first = 0, second = 0, line = 0, copy = 0;
         NativeSegment* a = M.AllocSegmentTyped((NativeSegment*)&first, 1e9, 2e9, 3, (NativeSegment.EMSegmentType)2);
         Assert.Equal((NativeSegment.EMSegmentType)2, M.GetSegmentType(a));
-        Assert.Equal(3, M.GetSegmentInt(a));
+        Assert.Equal(3, M.GetSegmentPointCount(a));
         Assert.Equal(1.5e9, M.GetSegmentValue(a, 1));
         double start = 0, end = 0;
         M.GetSegmentRange(a, &start, &end);
@@ -47,26 +47,26 @@ public class CalibrationSegmentTests
         Assert.Equal(4e9, M.GetSegmentEnd(b));
         Assert.False(M.SegmentsEqual(a, b));
 
-        NativeLine* l = M.AllocB0FromSegment((NativeLine*)&line, a);
-        M.ApplyToB0(l, b);
-        Assert.Equal(2, M.GetB0Count(l));
-        Assert.Equal(5, M.GetB0Size(l));
-        Assert.Equal(3e9, M.GetB0Value(l, 3));
-        M.GetB0Range(l, &start, &end);
+        NativeLine* l = M.AllocLineFromSegment((NativeLine*)&line, a);
+        M.AddLineSegment(l, b);
+        Assert.Equal(2, M.GetLineSegmentCount(l));
+        Assert.Equal(5, M.GetLineFrequencyCount(l));
+        Assert.Equal(3e9, M.GetLineValue(l, 3));
+        M.GetLineRange(l, &start, &end);
         Assert.Equal((1e9, 4e9), (start, end));
-        Assert.True(M.B0IsValid(l));
+        Assert.True(M.LineIsValid(l));
 
-        NativeLine* c = M.AllocB0((NativeLine*)&copy);
-        Assert.False(M.B0IsValid(c));
-        M.AssignB0(c, l);
-        Assert.True(M.B0Equals(c, l));
+        NativeLine* c = M.AllocLine((NativeLine*)&copy);
+        Assert.False(M.LineIsValid(c));
+        M.AssignLine(c, l);
+        Assert.True(M.LinesEqual(c, l));
         // The copy is a clone: changing it leaves the source as it was.
-        M.ApplyIntToB0(c, 0);
-        Assert.Equal(1, M.GetB0Count(c));
-        Assert.Equal(2, M.GetB0Count(l));
-        M.ApplyB0Value(c, 0, a);
-        Assert.Equal(1e9, M.GetB0Value(c, 0));
-        Assert.False(M.B0Equals(c, l));
+        M.RemoveLineSegment(c, 0);
+        Assert.Equal(1, M.GetLineSegmentCount(c));
+        Assert.Equal(2, M.GetLineSegmentCount(l));
+        M.SetLineSegment(c, 0, a);
+        Assert.Equal(1e9, M.GetLineValue(c, 0));
+        Assert.False(M.LinesEqual(c, l));
 
         Free(&first);
         Free(&second);
@@ -84,7 +84,7 @@ public class CalibrationSegmentTests
         M.AssignSegment((NativeSegment*)&segment, (NativeSegment*)&source);
         Assert.Null(GCHandle.FromIntPtr((nint)segment).Target);
         Line(&line, new[] { 1.0, 2, 2 });
-        M.AssignB0((NativeLine*)&line, (NativeLine*)&source);
+        M.AssignLine((NativeLine*)&line, (NativeLine*)&source);
         Assert.Null(GCHandle.FromIntPtr((nint)line).Target);
         Free(&source);
         Free(&segment);
@@ -100,12 +100,12 @@ public class CalibrationSegmentTests
         NativeLine* close = Line(&near, new[] { 1.05, 4.05, 4 });
 
         bool reversed = true;
-        Assert.True(M.EvaluateB0(rising, close, 0.1, &reversed));
+        Assert.True(M.EvaluateLine(rising, close, 0.1, &reversed));
         Assert.False(reversed);
-        Assert.True(M.EvaluateB0(rising, falling, 0.1, &reversed));
+        Assert.True(M.EvaluateLine(rising, falling, 0.1, &reversed));
         Assert.True(reversed);
         // No match: the flag is written as false, not left from the last call.
-        Assert.False(M.EvaluateB0(rising, close, 0.01, &reversed));
+        Assert.False(M.EvaluateLine(rising, close, 0.01, &reversed));
         Assert.False(reversed);
 
         Free(&up);
@@ -124,8 +124,8 @@ public class CalibrationSegmentTests
 
         NativeLine* l = Line(&line, new[] { 10.0, 20, 11 }, new[] { 30.0, 40, 11 });
         NativeLine* p = Line(&part, new[] { 12.0, 15, 4 }, new[] { 39.0, 40.5, 2 });
-        Assert.True(M.B0Contains(l, p, 0.5));
-        Assert.False(M.B0Contains(l, p, 0.1));
+        Assert.True(M.LineContains(l, p, 0.5));
+        Assert.False(M.LineContains(l, p, 0.1));
 
         Free(&outer);
         Free(&inner);

@@ -37,12 +37,12 @@ internal class ManagedLine : ICloneable
     /// <summary>
     /// The number of frequencies over all points.
     /// </summary>
-    public int GetSize()
+    public int GetFrequencyCount()
     {
-        return points.Sum(p => p.GetLevel());
+        return points.Sum(p => p.GetPointCount());
     }
 
-    public void Apply(ManagedSegment segment)
+    public void Add(ManagedSegment segment)
     {
         points.Add(segment);
     }
@@ -50,7 +50,7 @@ internal class ManagedLine : ICloneable
     /// <summary>
     /// Takes point nPt out of the line.
     /// </summary>
-    public void ApplyIndex(int nPt)
+    public void RemoveAt(int nPt)
     {
         points.RemoveAt(nPt);
     }
@@ -58,7 +58,7 @@ internal class ManagedLine : ICloneable
     /// <summary>
     /// Puts segment in the place of point nPt.
     /// </summary>
-    public void ApplyValue(int nPt, ManagedSegment segment)
+    public void SetAt(int nPt, ManagedSegment segment)
     {
         points[nPt] = segment;
     }
@@ -118,11 +118,11 @@ internal class ManagedLine : ICloneable
     {
         foreach (ManagedSegment point in points)
         {
-            if (nFreqNo < point.GetLevel())
+            if (nFreqNo < point.GetPointCount())
             {
                 return point.GetValue(nFreqNo);
             }
-            nFreqNo -= point.GetLevel();
+            nFreqNo -= point.GetPointCount();
         }
         throw new ArgumentOutOfRangeException(nameof(nFreqNo));
     }
@@ -132,12 +132,12 @@ internal class ManagedLine : ICloneable
     /// </summary>
     public bool IsValid()
     {
-        return points.Count > 0 && points.All(p => p.GetLevel() > 0);
+        return points.Count > 0 && points.All(p => p.GetPointCount() > 0);
     }
 
     private IEnumerable<double> Frequencies()
     {
-        return points.SelectMany(p => Enumerable.Range(0, p.GetLevel()).Select(p.GetValue));
+        return points.SelectMany(p => Enumerable.Range(0, p.GetPointCount()).Select(p.GetValue));
     }
 
     private static bool Matches(double[] mine, double[] theirs, double dTol, bool reversed)

@@ -11,7 +11,7 @@ internal class ManagedSegment : ICloneable
 
     private readonly double end;
 
-    private readonly int level;
+    private readonly int pointCount;
 
     private readonly NativeSegment.EMSegmentType type;
 
@@ -31,7 +31,7 @@ internal class ManagedSegment : ICloneable
         end = dEKt;
         type = emType;
         values = new double[Math.Max(nLvl, 0)];
-        level = values.Length;
+        pointCount = values.Length;
         for (int i = 0; i < values.Length; i++)
         {
             values[i] = nLvl == 1 ? dFreq : dFreq + (dEKt - dFreq) * i / (nLvl - 1);
@@ -44,11 +44,11 @@ internal class ManagedSegment : ICloneable
     public ManagedSegment(double[] points)
     {
         values = (double[])points.Clone();
-        level = values.Length;
-        if (level > 0)
+        pointCount = values.Length;
+        if (pointCount > 0)
         {
             start = values[0];
-            end = values[level - 1];
+            end = values[pointCount - 1];
         }
     }
 
@@ -62,9 +62,9 @@ internal class ManagedSegment : ICloneable
         return type;
     }
 
-    public int GetLevel()
+    public int GetPointCount()
     {
-        return level;
+        return pointCount;
     }
 
     public double GetStart()

@@ -580,11 +580,11 @@ internal partial class Module1
         return ((ManagedSegment)gCHandle.Target).GetSegmentType();
     }
 
-    internal static unsafe int GetSegmentInt(NativeSegment* @this)
+    internal static unsafe int GetSegmentPointCount(NativeSegment* @this)
     {
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
-        return ((ManagedSegment)gCHandle.Target).GetLevel();
+        return ((ManagedSegment)gCHandle.Target).GetPointCount();
     }
 
     internal static unsafe double GetSegmentStart(NativeSegment* @this)
@@ -656,14 +656,14 @@ internal partial class Module1
         *(int*)@this = 0;
     }
 
-    internal static unsafe NativeLine* AllocB0(NativeLine* @this)
+    internal static unsafe NativeLine* AllocLine(NativeLine* @this)
     {
         System.IntPtr handle = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new ManagedLine());
         *(int*)@this = (int)handle.ToPointer();
         return @this;
     }
 
-    internal static unsafe NativeLine* AllocB0FromSegment(NativeLine* @this, NativeSegment* pLine)
+    internal static unsafe NativeLine* AllocLineFromSegment(NativeLine* @this, NativeSegment* pLine)
     {
         System.IntPtr target = new System.IntPtr(*(int*)pLine);
         System.IntPtr handle = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new ManagedLine((ManagedSegment)((System.Runtime.InteropServices.GCHandle)target).Target));
@@ -675,7 +675,7 @@ internal partial class Module1
     /// Same rules as CopySegment: the destination handle must exist, and a null source target
     /// clears it rather than being cloned.
     /// </summary>
-    internal static unsafe void CopyB0(NativeLine* @this, NativeLine* obj)
+    internal static unsafe void CopyLine(NativeLine* @this, NativeLine* obj)
     {
         System.IntPtr target = new System.IntPtr(*(int*)obj);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
@@ -696,61 +696,61 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe NativeLine* AssignB0(NativeLine* @this, NativeLine* obj)
+    internal static unsafe NativeLine* AssignLine(NativeLine* @this, NativeLine* obj)
     {
         if (obj == @this)
         {
             return @this;
         }
-        CopyB0(@this, obj);
+        CopyLine(@this, obj);
         return @this;
     }
 
-    internal static unsafe int GetB0Count(NativeLine* @this)
+    internal static unsafe int GetLineSegmentCount(NativeLine* @this)
     {
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
         return ((ManagedLine)gCHandle.Target).GetCount();
     }
 
-    internal static unsafe int GetB0Size(NativeLine* @this)
+    internal static unsafe int GetLineFrequencyCount(NativeLine* @this)
     {
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
-        return ((ManagedLine)gCHandle.Target).GetSize();
+        return ((ManagedLine)gCHandle.Target).GetFrequencyCount();
     }
 
-    internal static unsafe void ApplyToB0(NativeLine* @this, NativeSegment* p2DPoint)
+    internal static unsafe void AddLineSegment(NativeLine* @this, NativeSegment* p2DPoint)
     {
         System.IntPtr target = new System.IntPtr(*(int*)p2DPoint);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
         ManagedSegment item = (ManagedSegment)gCHandle.Target;
         System.IntPtr target2 = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle2 = (System.Runtime.InteropServices.GCHandle)target2;
-        ((ManagedLine)gCHandle2.Target).Apply(item);
+        ((ManagedLine)gCHandle2.Target).Add(item);
     }
 
-    internal static unsafe void ApplyIntToB0(NativeLine* @this, int nPt)
+    internal static unsafe void RemoveLineSegment(NativeLine* @this, int nPt)
     {
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
-        ((ManagedLine)gCHandle.Target).ApplyIndex(nPt);
+        ((ManagedLine)gCHandle.Target).RemoveAt(nPt);
     }
 
-    internal static unsafe void ApplyB0Value(NativeLine* @this, int nPt, NativeSegment* pPoint)
+    internal static unsafe void SetLineSegment(NativeLine* @this, int nPt, NativeSegment* pPoint)
     {
         System.IntPtr target = new System.IntPtr(*(int*)pPoint);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
         ManagedSegment item = (ManagedSegment)gCHandle.Target;
         System.IntPtr target2 = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle2 = (System.Runtime.InteropServices.GCHandle)target2;
-        ((ManagedLine)gCHandle2.Target).ApplyValue(nPt, item);
+        ((ManagedLine)gCHandle2.Target).SetAt(nPt, item);
     }
 
     /// <summary>
     /// Same output order as GetSegmentRange, and nothing is written if GetRange throws.
     /// </summary>
-    internal static unsafe void GetB0Range(NativeLine* @this, double* dFreq, double* dEKt)
+    internal static unsafe void GetLineRange(NativeLine* @this, double* dFreq, double* dEKt)
     {
         double num = default;
         double num2 = default;
@@ -766,7 +766,7 @@ internal partial class Module1
     /// stays false if Evaluate leaves the flag unset.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool EvaluateB0(NativeLine* @this, NativeLine* obj, double dTol, bool* bReversed)
+    internal static unsafe bool EvaluateLine(NativeLine* @this, NativeLine* obj, double dTol, bool* bReversed)
     {
         bool result = false;
         System.IntPtr target = new System.IntPtr(*(int*)obj);
@@ -780,7 +780,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool B0Equals(NativeLine* @this, NativeLine* obj)
+    internal static unsafe bool LinesEqual(NativeLine* @this, NativeLine* obj)
     {
         System.IntPtr target = new System.IntPtr(*(int*)obj);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
@@ -791,7 +791,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool B0Contains(NativeLine* @this, NativeLine* obj, double dTol)
+    internal static unsafe bool LineContains(NativeLine* @this, NativeLine* obj, double dTol)
     {
         System.IntPtr target = new System.IntPtr(*(int*)obj);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
@@ -801,7 +801,7 @@ internal partial class Module1
         return ((ManagedLine)gCHandle2.Target).Contains(item, dTol);
     }
 
-    internal static unsafe double GetB0Value(NativeLine* @this, int nFreqNo)
+    internal static unsafe double GetLineValue(NativeLine* @this, int nFreqNo)
     {
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
@@ -809,7 +809,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool B0IsValid(NativeLine* @this)
+    internal static unsafe bool LineIsValid(NativeLine* @this)
     {
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;

@@ -47,7 +47,7 @@ static class Program
         double[] s = text.Split(':').Select(double.Parse).ToArray();
         NativeSegment segment = default;
         Module1.AllocSegment(&segment, backwards ? s[1] : s[0], backwards ? s[0] : s[1], (int)s[2]);
-        Module1.ApplyToB0(line, &segment);
+        Module1.AddLineSegment(line, &segment);
         Module1.FreeSegment(&segment);
     }
 
@@ -133,8 +133,8 @@ static class Program
         // A frequency line from the segments given as start:stop:points, matched against the same
         // line run backwards.
         NativeLine line = default, backwards = default;
-        Module1.AllocB0(&line);
-        Module1.AllocB0(&backwards);
+        Module1.AllocLine(&line);
+        Module1.AllocLine(&backwards);
         foreach (string text in List("segments"))
         {
             AddSegment(&line, text, false);
@@ -144,12 +144,12 @@ static class Program
             AddSegment(&backwards, text, true);
         }
         double start, stop;
-        Module1.GetB0Range(&line, &start, &stop);
+        Module1.GetLineRange(&line, &start, &stop);
         int number = int.Parse(Get("freq-no"));
-        Console.WriteLine("Line: {0} segments, {1} frequencies from {2} to {3}, valid {4}; frequency {5}: {6}", Module1.GetB0Count(&line),
-            Module1.GetB0Size(&line), start, stop, Module1.B0IsValid(&line), number, Module1.GetB0Value(&line, number));
+        Console.WriteLine("Line: {0} segments, {1} frequencies from {2} to {3}, valid {4}; frequency {5}: {6}", Module1.GetLineSegmentCount(&line),
+            Module1.GetLineFrequencyCount(&line), start, stop, Module1.LineIsValid(&line), number, Module1.GetLineValue(&line, number));
         bool reversed;
-        Console.WriteLine("Matches the backwards line: {0}, reversed {1}", Module1.EvaluateB0(&line, &backwards, double.Parse(Get("tolerance")), &reversed), reversed);
+        Console.WriteLine("Matches the backwards line: {0}, reversed {1}", Module1.EvaluateLine(&line, &backwards, double.Parse(Get("tolerance")), &reversed), reversed);
 
         // Int arrays copied into a native vector of int vectors.
         int[][] arrays = Get("int-arrays").Split(';').Select(a => a.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray()).ToArray();
