@@ -299,7 +299,7 @@ public unsafe class CalibrationContainersTests
         // Pairs copy and free only their handle at +4.
         int* left = stackalloc int[2] { 11, Handle(null) };
         int* right = stackalloc int[2] { 22, source };
-        M.AssignDd((PairedHandleSlot*)left, (PairedHandleSlot*)right);
+        M.AssignPairedHandleSlot((PairedHandleSlot*)left, (PairedHandleSlot*)right);
         Assert.Equal(11, left[0]);
         Assert.Equal(5, ((Copyable)Target(left[1])).Value);
         M.FreePairedHandle((PairedHandleSlot*)left);

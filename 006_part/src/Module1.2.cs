@@ -336,7 +336,7 @@ internal partial class Module1
                 target = (NativeCountedPointer*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
-                SwapSlotsAy(target, source);
+                SwapSlots(target, source);
             }
             while ((nint)source != (nint)first);
         }
@@ -676,7 +676,7 @@ internal partial class Module1
                 target = (NativeSecondTypedArray*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
-                SwapSlotsJt(target, source);
+                SwapSlots(target, source);
             }
             while ((nint)source != (nint)first);
         }
@@ -714,7 +714,7 @@ internal partial class Module1
                 target = (NativeTypedArray*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
-                SwapSlotsAw(target, source);
+                SwapSlots(target, source);
             }
             while ((nint)source != (nint)first);
         }
@@ -1045,7 +1045,7 @@ internal partial class Module1
                 target = (NativeSizedPointer*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
-                SwapSlotsNb(target, source);
+                SwapSlots(target, source);
             }
             while ((nint)source != (nint)first);
         }
@@ -1065,7 +1065,7 @@ internal partial class Module1
                 target = (NativeValueSlot*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
-                SwapSlotsEn(target, source);
+                SwapSlots(target, source);
             }
             while ((nint)source != (nint)first);
         }

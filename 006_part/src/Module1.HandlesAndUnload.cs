@@ -9,7 +9,7 @@ internal partial class Module1
     /// Swaps the three 4-byte fields at offsets 4, 8 and 12 between two objects; the field at
     /// offset 0 is left alone. Swapping an object with itself does nothing.
     /// </summary>
-    internal static unsafe void SwapSlotsAy(NativeCountedPointer* @this, NativeCountedPointer* obj)
+    internal static unsafe void SwapSlots(NativeCountedPointer* @this, NativeCountedPointer* obj)
     {
         if (@this != obj)
         {
@@ -28,9 +28,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same three-field swap as SwapSlotsAy.
+    /// Same three-field swap as the SwapSlots above.
     /// </summary>
-    internal static unsafe void SwapSlotsJt(NativeSecondTypedArray* @this, NativeSecondTypedArray* obj)
+    internal static unsafe void SwapSlots(NativeSecondTypedArray* @this, NativeSecondTypedArray* obj)
     {
         if (@this != obj)
         {
@@ -49,9 +49,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same three-field swap as SwapSlotsAy.
+    /// Same three-field swap as the SwapSlots above.
     /// </summary>
-    internal static unsafe void SwapSlotsAw(NativeTypedArray* @this, NativeTypedArray* obj)
+    internal static unsafe void SwapSlots(NativeTypedArray* @this, NativeTypedArray* obj)
     {
         if (@this != obj)
         {
@@ -70,9 +70,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same three-field swap as SwapSlotsAy.
+    /// Same three-field swap as the SwapSlots above.
     /// </summary>
-    internal static unsafe void SwapSlotsEn(NativeValueSlot* @this, NativeValueSlot* obj)
+    internal static unsafe void SwapSlots(NativeValueSlot* @this, NativeValueSlot* obj)
     {
         if (@this != obj)
         {
@@ -91,9 +91,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same three-field swap as SwapSlotsAy.
+    /// Same three-field swap as the SwapSlots above.
     /// </summary>
-    internal static unsafe void SwapSlotsNb(NativeSizedPointer* @this, NativeSizedPointer* obj)
+    internal static unsafe void SwapSlots(NativeSizedPointer* @this, NativeSizedPointer* obj)
     {
         if (@this != obj)
         {
@@ -129,12 +129,12 @@ internal partial class Module1
         *(int*)((nint)@this + 12) = 0;
     }
 
-    internal static unsafe void ReleaseKp(NativeTreeHolder* @this)
+    internal static unsafe void DestroyTreeHolder(NativeTreeHolder* @this)
     {
         DestroyTreeStorage((NativeTreeStorage*)@this);
     }
 
-    internal static unsafe void ReleaseKn(NativeTreeEntryHolder* @this)
+    internal static unsafe void DestroyTreeEntryHolder(NativeTreeEntryHolder* @this)
     {
         DestroyValueSlot((NativeValueSlot*)((nint)@this + 4));
     }
@@ -142,7 +142,7 @@ internal partial class Module1
     /// <summary>
     /// Returns the address of the byte at offset 33, the flag DestroyTree tests to stop a walk.
     /// </summary>
-    internal static unsafe sbyte* GetByteAt17(NativeTree.Node* @this)
+    internal static unsafe sbyte* GetByteAt33(NativeTree.Node* @this)
     {
         return (sbyte*)((nint)@this + 33);
     }
@@ -155,7 +155,7 @@ internal partial class Module1
         return (NativeTree.Node**)@this;
     }
 
-    internal static unsafe NativeTree.Node** GetByteAt29(NativeTree.Node* @this)
+    internal static unsafe NativeTree.Node** GetSlotRef4(NativeTree.Node* @this)
     {
         return (NativeTree.Node**)((nint)@this + 4);
     }
@@ -163,7 +163,7 @@ internal partial class Module1
     /// <summary>
     /// Pointer field at offset 8, the one DestroyTree recurses through.
     /// </summary>
-    internal static unsafe NativeTree.Node** GetNodeFlag17(NativeTree.Node* @this)
+    internal static unsafe NativeTree.Node** GetSlotRef8(NativeTree.Node* @this)
     {
         return (NativeTree.Node**)((nint)@this + 8);
     }
@@ -188,7 +188,7 @@ internal partial class Module1
     /// <summary>
     /// Returns the address of the byte at offset 32, just before that flag.
     /// </summary>
-    internal static unsafe sbyte* GetSlotRef8(NativeTree.Node* @this)
+    internal static unsafe sbyte* GetByteAt32(NativeTree.Node* @this)
     {
         return (sbyte*)((nint)@this + 32);
     }
@@ -333,7 +333,7 @@ internal partial class Module1
         return (byte)(gCHandle.Target == null ? 1u : 0u) != 0;
     }
 
-    internal static unsafe PairedHandleSlot* AssignDd(PairedHandleSlot* @this, PairedHandleSlot* obj)
+    internal static unsafe PairedHandleSlot* AssignPairedHandleSlot(PairedHandleSlot* @this, PairedHandleSlot* obj)
     {
         if (obj == @this)
         {
@@ -357,9 +357,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same as AssignDd: only the handle at offset 4 is copied.
+    /// Same as AssignPairedHandleSlot: only the handle at offset 4 is copied.
     /// </summary>
-    internal static unsafe SecondPairedHandleSlot* AssignE2(SecondPairedHandleSlot* @this, SecondPairedHandleSlot* obj)
+    internal static unsafe SecondPairedHandleSlot* AssignSecondPairedHandleSlot(SecondPairedHandleSlot* @this, SecondPairedHandleSlot* obj)
     {
         if (obj == @this)
         {
@@ -393,7 +393,7 @@ internal partial class Module1
         return @this;
     }
 
-    internal static unsafe ErrorReporterSlot* AssignIv(ErrorReporterSlot* @this, ErrorReporterSlot* obj)
+    internal static unsafe ErrorReporterSlot* AssignErrorReporterSlot(ErrorReporterSlot* @this, ErrorReporterSlot* obj)
     {
         if (obj == @this)
         {
@@ -428,7 +428,7 @@ internal partial class Module1
     /// Same shape as ClearVector for handle entries. Every GCHandle in [begin, end) is freed before
     /// the storage goes, and the zeroed fields make a second call free nothing.
     /// </summary>
-    internal static unsafe void ClearJgBuffer(NativeHandleVector* @this)
+    internal static unsafe void ClearHandleVector(NativeHandleVector* @this)
     {
         uint num = (uint)(*(int*)((nint)@this + 4));
         if (num != 0)
@@ -448,7 +448,7 @@ internal partial class Module1
         FreeHandleRange(first, last, (NativeTrivialThirteen*)@this, arg);
     }
 
-    internal static unsafe void ReleaseJx(NativeTrivialThirteen* @this, NativeHandleEntry* ptr, uint count)
+    internal static unsafe void FreeHandleEntryBlock(NativeTrivialThirteen* @this, NativeHandleEntry* ptr, uint count)
     {
         ReleaseMemory((void*)ptr);
     }
@@ -531,7 +531,7 @@ internal partial class Module1
         return @this;
     }
 
-    internal static unsafe NativeSegment* AllocSegmentFromS(NativeSegment* @this, NativeOwnedPointer* item)
+    internal static unsafe NativeSegment* AllocSegmentFromList(NativeSegment* @this, NativeOwnedPointer* item)
     {
         System.IntPtr handle = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new ManagedSegment(GetOwnedPointer(item)));
         *(int*)@this = (int)handle.ToPointer();
