@@ -12,13 +12,13 @@ public class CalibrationLoadTests
     public unsafe void TheModuleLoadsThenUnloadsOnItsUnloadEvent()
     {
         int context = 0;
-        M.ResetCb();
+        M.ResetTeardownStarted();
         Assert.True(M.ShouldUnload());
         M.ReserveHandle((NativeContext*)&context);
         M.RunProtected((NativeContext*)&context);
         Assert.False(M.ShouldUnload());
         Assert.True(M.HasLockTarget());
-        Assert.Equal(2, M.sessionId);
+        Assert.Equal(2, M.lockCount);
 
         // A static of the module: made now, its UnloadStep registered to run at unload.
         M.InitHandle(null);
@@ -40,25 +40,25 @@ public class CalibrationLoadTests
     {
         int context = 0;
         NativeContext* c = M.ReserveHandle((NativeContext*)&context);
-        M.ResetCb();
+        M.ResetTeardownStarted();
         M.RunProtected(c);
         M.OnUnloadEvent(null, EventArgs.Empty);
         M.OnUnloadEvent(null, EventArgs.Empty);
         Assert.Equal(0, M.activeDomainCount);
 
-        // Loaded again, the module stays loaded until ResetCb re-arms the gate.
+        // Loaded again, the module stays loaded until ResetTeardownStarted re-arms the gate.
         M.RunProtected(c);
         M.OnUnloadEvent(null, EventArgs.Empty);
         Assert.False(M.ShouldUnload());
-        M.ResetCb();
+        M.ResetTeardownStarted();
         M.OnUnloadEvent(null, EventArgs.Empty);
         Assert.True(M.ShouldUnload());
         Assert.Equal(0, M.activeDomainCount);
 
-        // ResetCl closes the gate even when it is armed.
-        M.ResetCb();
+        // ResetTeardownArmed closes the gate even when it is armed.
+        M.ResetTeardownStarted();
         M.RunProtected(c);
-        M.ResetCl();
+        M.ResetTeardownArmed();
         M.OnUnloadEvent(null, EventArgs.Empty);
         Assert.Equal(1, M.activeDomainCount);
 
@@ -74,17 +74,17 @@ public class CalibrationLoadTests
     public unsafe void ABlockEntersTheContextOnlyWhenItsStatusIsSet()
     {
         long guard = 0;
-        M.InitBlock((NativeContextGuard*)&guard);
+        M.InitContextGuard((NativeContextGuard*)&guard);
         // The context exists now, so the second block finds a nonzero status and enters it.
-        M.InitBlock((NativeContextGuard*)&guard);
+        M.InitContextGuard((NativeContextGuard*)&guard);
         int* status = (int*)&guard;
         int* context = (int*)(nint)status[1];
         Assert.Equal(1, *context);
         *status = 0;
-        M.DisposeBlock((NativeContextGuard*)&guard);
+        M.DisposeContextGuard((NativeContextGuard*)&guard);
         Assert.Equal(1, *context);
         *status = 1;
-        M.DisposeBlock((NativeContextGuard*)&guard);
+        M.DisposeContextGuard((NativeContextGuard*)&guard);
         Assert.Equal(0, *context);
     }
 
@@ -94,7 +94,7 @@ public class CalibrationLoadTests
         Assert.False(M.TryEnterLock());
         Assert.True(M.EnsureLockState());
         M.InitLockState();
-        Assert.Null(M.GetDbValue());
+        Assert.Null(M.GetSharedBufferHandle());
         Assert.True(M.TryEnterLock());
         Assert.True(M.TryExitLock());
         M.LeaveCounter();
@@ -110,7 +110,7 @@ public class CalibrationLoadTests
         M.nativeInitialized = true;
         M.nativeStartupState = StartupState.__initialized;
         M.startupLockHeld = false;
-        Assert.Equal(0, M.StartupReturnZero(null));
+        Assert.Equal(0, M.TeardownProcess(null));
         Assert.Equal(StartupState.__initialized, M.nativeStartupState);
         Assert.False(M.nativeInitialized);
         M.nativeStartupState = StartupState.__uninitialized;

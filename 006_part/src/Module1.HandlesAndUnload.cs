@@ -818,10 +818,10 @@ internal partial class Module1
 
     /// <summary>
     /// Stores the status at offset 0 and a new context at offset 4. The context is written with 1
-    /// only when the status is nonzero. DisposeBlock writes 0 under the same test, so both must see
-    /// the same status field.
+    /// only when the status is nonzero. DisposeContextGuard writes 0 under the same test, so both
+    /// must see the same status field.
     /// </summary>
-    internal static unsafe NativeContextGuard* InitBlock(NativeContextGuard* @this)
+    internal static unsafe NativeContextGuard* InitContextGuard(NativeContextGuard* @this)
     {
         *(int*)@this = 0;
         *(int*)@this = GetContextStatus();
@@ -834,7 +834,7 @@ internal partial class Module1
         return @this;
     }
 
-    internal static unsafe void DisposeBlock(NativeContextGuard* @this)
+    internal static unsafe void DisposeContextGuard(NativeContextGuard* @this)
     {
         if (*(int*)@this != 0)
         {
@@ -942,42 +942,42 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Setting errorCount to zero makes OnUnloadEvent skip teardown.
+    /// Setting teardownArmed to zero makes OnUnloadEvent skip teardown.
     /// </summary>
-    internal static void ResetCl()
+    internal static void ResetTeardownArmed()
     {
-        errorCount = 0;
+        teardownArmed = 0;
     }
 
     /// <summary>
-    /// Setting retryCount to zero lets OnUnloadEvent run teardown again.
+    /// Setting teardownStarted to zero lets OnUnloadEvent run teardown again.
     /// </summary>
-    internal static void ResetCb()
+    internal static void ResetTeardownStarted()
     {
-        retryCount = 0;
+        teardownStarted = 0;
     }
 
-    internal static void ResetCg()
+    internal static void ResetIsInitialized()
     {
         isInitialized = false;
     }
 
-    internal static void ResetCo()
+    internal static void ResetPendingState()
     {
         pendingState = LoadProgress.State.NotStarted;
     }
 
-    internal static void ResetCj()
+    internal static void ResetPreviousState()
     {
         previousState = LoadProgress.State.NotStarted;
     }
 
-    internal static void ResetCr()
+    internal static void ResetDefaultState()
     {
         defaultState = LoadProgress.State.NotStarted;
     }
 
-    internal static void ResetCe()
+    internal static void ResetCurrentState()
     {
         currentState = LoadProgress.State.NotStarted;
     }
@@ -991,7 +991,7 @@ internal partial class Module1
 
 
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void OnRegistrationFailure(NativeContext* @this)
+    internal static unsafe void RegisterUnloadHandler(NativeContext* @this)
     {
         SetHandleTarget((GCHandleSlot*)@this, "The C++ module failed to load during registration for the unload events.\n");
         // The message is stored before OnUnloadEvent is registered.
@@ -1008,7 +1008,7 @@ internal partial class Module1
     /// lock flag is cleared after StartSession. nativeInitialized is cleared last, and 0 is always
     /// returned.
     /// </summary>
-    internal static unsafe int StartupReturnZero(void* hInstance)
+    internal static unsafe int TeardownProcess(void* hInstance)
     {
         PrepareStartup();
         perProcessInitialized = false;
@@ -1027,10 +1027,10 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal static void OnUnloadEvent(object obj, System.EventArgs ea)
     {
-        // Teardown runs at most once. It needs a nonzero errorCount, and only the caller that
-        // swaps retryCount from 0 to 1 goes on, so repeated or concurrent unload events do
-        // nothing. ResetCb re-arms this gate and ResetCl disables it.
-        if (errorCount != 0 && System.Threading.Interlocked.Exchange(ref retryCount, 1) == 0)
+        // Teardown runs at most once. It needs a nonzero teardownArmed, and only the caller that
+        // swaps teardownStarted from 0 to 1 goes on, so repeated or concurrent unload events do
+        // nothing. ResetTeardownStarted re-arms this gate and ResetTeardownArmed disables it.
+        if (teardownArmed != 0 && System.Threading.Interlocked.Exchange(ref teardownStarted, 1) == 0)
         {
             // The decrement result is captured before the uninitializers run, so only the caller
             // that takes activeDomainCount to zero calls FinalizeDomain.

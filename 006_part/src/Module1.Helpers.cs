@@ -15,7 +15,7 @@ internal partial class Module1
     /// <summary>
     /// The cal kit controller's slot, made once by GetSharedSlot.
     /// </summary>
-    internal static unsafe ObjectSlot* gy;
+    internal static unsafe ObjectSlot* sharedSlot;
 
     private static unsafe object GetRootTarget(void* root)
     {

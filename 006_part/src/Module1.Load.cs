@@ -32,12 +32,11 @@ internal class ModuleMarker
 }
 
 /// <summary>
-/// The module's load and unload state. The load (CallCatchBlock, run by RunProtected) makes two
-/// uninitializer blocks: the per-process one at primaryCallback (begin) and primaryCallbackCopy
-/// (end), and the per-domain one at releaseCallback (begin) and allocateCallback (end). Each holds
-/// function pointers that the unload calls from the last back to the first. Each block entered the
-/// counted lock once, and leaves it when it is run. The blocks are kept as void*, as
-/// releaseCallback is.
+/// The module's load and unload state. The load (RunLoadStep, run by RunProtected) makes two
+/// uninitializer blocks: the per-process one from processBlockBegin to processBlockEnd, and the
+/// per-domain one from domainBlockBegin to domainBlockEnd. Each holds function pointers that the
+/// unload calls from the last back to the first. Each block entered the counted lock once, and
+/// leaves it when it is run. The blocks are kept as void*, as domainBlockBegin is.
 /// </summary>
 internal partial class Module1
 {
@@ -45,11 +44,11 @@ internal partial class Module1
 
     internal static uint secondarySlot;
 
-    internal static unsafe void* primaryCallback;
+    internal static unsafe void* processBlockBegin;
 
-    internal static unsafe void* primaryCallbackCopy;
+    internal static unsafe void* processBlockEnd;
 
-    internal static uint primaryBufferSize;
+    internal static uint processBlockSize;
 
     /// <summary>
     /// Domains loaded and not yet unloaded; the one that takes it back to 0 finalizes.
@@ -111,19 +110,19 @@ internal partial class Module1
 
     /// <summary>
     /// The load step that RunProtected runs: the uninitializer blocks, the unload handlers, then the
-    /// flags that ShouldUnload, StartupReturnZero and OnUnloadEvent read.
+    /// flags that ShouldUnload, TeardownProcess and OnUnloadEvent read.
     /// </summary>
-    internal static unsafe void CallCatchBlock(NativeContext* pThis)
+    internal static unsafe void RunLoadStep(NativeContext* pThis)
     {
-        InitPrimaryStub();
-        InitSecondaryStub();
-        OnRegistrationFailure(pThis);
+        InitProcessBlock();
+        InitDomainBlock();
+        RegisterUnloadHandler(pThis);
         perProcessInitialized = true;
         nativeInitialized = true;
         nativeStartupState = __enative_startup_state.__initialized;
         startupLockHeld = true;
         isInitialized = true;
-        errorCount = 1;
+        teardownArmed = 1;
     }
 
     /// <summary>
@@ -142,13 +141,13 @@ internal partial class Module1
         TryEnterLock();
         try
         {
-            void** end = (void**)allocateCallback;
-            if (end == null || (byte*)(end + 1) > (byte*)releaseCallback + bufferSize * 4)
+            void** end = (void**)domainBlockEnd;
+            if (end == null || (byte*)(end + 1) > (byte*)domainBlockBegin + domainBlockSize * 4)
             {
                 throw new InvalidOperationException("The module has no room for another uninitializer.");
             }
             *end = fn;
-            allocateCallback = end + 1;
+            domainBlockEnd = end + 1;
         }
         finally
         {
@@ -161,7 +160,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void RunUninitializers()
     {
-        RunBlock(ref releaseCallback, ref allocateCallback);
+        RunBlock(ref domainBlockBegin, ref domainBlockEnd);
     }
 
     /// <summary>
@@ -169,7 +168,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void PrepareStartup()
     {
-        RunBlock(ref primaryCallback, ref primaryCallbackCopy);
+        RunBlock(ref processBlockBegin, ref processBlockEnd);
     }
 
     /// <summary>
@@ -177,7 +176,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void FinalizeDomain()
     {
-        StartupReturnZero(null);
+        TeardownProcess(null);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ internal partial class Module1
 				Interlocked.Increment(ref activeDomainCount);
 				flag = true;
 			}
-			CallCatchBlock(pThis);
+			RunLoadStep(pThis);
 		}
 		catch (Exception ex)
 		{
@@ -105,7 +105,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal static unsafe ValueType GetDbValue()
+	internal static unsafe ValueType GetSharedBufferHandle()
 	{
 		// Returns null when no shared buffer is set, as is the case right after InitLockState
 		// creates the lock.
@@ -144,9 +144,9 @@ internal partial class Module1
 			object value = new object();
 			sharedBuffer = null;
 			StoreLockTarget(value);
-			sessionId = 0;
+			lockCount = 0;
 		}
-		sessionId = sessionId + 1;
+		lockCount = lockCount + 1;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -187,15 +187,15 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static void LeaveCounter()
 	{
-		sessionId = sessionId - 1;
-		if (sessionId == 0)
+		lockCount = lockCount - 1;
+		if (lockCount == 0)
 		{
 			ReleaseLockTarget();
 		}
 	}
 
 	[DebuggerStepThrough]
-	internal static unsafe int InitPrimaryStub()
+	internal static unsafe int InitProcessBlock()
 	{
 		bool expected = true;
 		int result = 0;
@@ -204,24 +204,24 @@ internal partial class Module1
 			// 128 bytes hold 32 four-byte entries, which matches the size recorded below. The
 			// result is 0 when the lock state cannot be set up.
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			primaryCallback = (delegate*<void>*)DuplicateBlock(intPtr.ToPointer());
-			primaryCallbackCopy = primaryCallback;
-			primaryBufferSize = 32u;
+			processBlockBegin = DuplicateBlock(intPtr.ToPointer());
+			processBlockEnd = processBlockBegin;
+			processBlockSize = 32u;
 			result = 1;
 		}
 		return result;
 	}
 
 	[DebuggerStepThrough]
-	internal static unsafe int InitSecondaryStub()
+	internal static unsafe int InitDomainBlock()
 	{
 		bool expected = true;
 		if (EnsureLockState() == expected)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			releaseCallback = (delegate*<void>*)DuplicateBlock(intPtr.ToPointer());
-			allocateCallback = releaseCallback;
-			bufferSize = 32u;
+			domainBlockBegin = DuplicateBlock(intPtr.ToPointer());
+			domainBlockEnd = domainBlockBegin;
+			domainBlockSize = 32u;
 		}
 		return 1;
 	}

@@ -11,7 +11,7 @@ internal partial class Module1
     /// can keep a pointer to it across garbage collections.
     /// </summary>
     [FixedAddressValueType]
-    internal static int retryCount;
+    internal static int teardownStarted;
 
     [FixedAddressValueType]
     internal static LoadProgress.State currentState;
@@ -23,7 +23,7 @@ internal partial class Module1
     internal static LoadProgress.State previousState;
 
     [FixedAddressValueType]
-    internal static int errorCount;
+    internal static int teardownArmed;
 
     [FixedAddressValueType]
     internal static LoadProgress.State pendingState;
@@ -32,23 +32,23 @@ internal partial class Module1
     internal static LoadProgress.State defaultState;
 
     [FixedAddressValueType]
-    internal static uint bufferSize;
+    internal static uint domainBlockSize;
 
     /// <summary>
     /// Blocks of delegate*&lt;void&gt; entries, kept as void*: Mono cannot compile a method that
     /// reads or writes a field typed as a pointer to function pointers.
     /// </summary>
     [FixedAddressValueType]
-    internal static unsafe void* releaseCallback;
+    internal static unsafe void* domainBlockBegin;
 
     [FixedAddressValueType]
-    internal static unsafe void* allocateCallback;
+    internal static unsafe void* domainBlockEnd;
 
     [FixedAddressValueType]
     internal static unsafe void* sharedBuffer;
 
     [FixedAddressValueType]
-    internal static int sessionId;
+    internal static int lockCount;
 
     /// <summary>
     /// ThisCall passes p0 as the native object's "this" pointer, so p0 must point to a live object
@@ -549,15 +549,15 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The first call creates the controller slot; later calls return the pointer stored in gy. The
-    /// result is null if allocation or construction fails, and nothing is stored then, so the next
-    /// call tries again.
+    /// The first call creates the controller slot; later calls return the pointer stored in
+    /// sharedSlot. The result is null if allocation or construction fails, and nothing is stored
+    /// then, so the next call tries again.
     /// </summary>
     internal static unsafe ObjectSlot* GetSharedSlot()
     {
         try
         {
-            if (gy == null)
+            if (sharedSlot == null)
             {
                 // Four bytes hold exactly one 32-bit handle value.
                 ObjectSlot* memory = (ObjectSlot*)AllocateBlock(4u);
@@ -580,11 +580,11 @@ internal partial class Module1
                         ReleaseMemory(memory);
                     }
                 }
-                // gy is assigned only after construction succeeds, so it never points to a
+                // sharedSlot is assigned only after construction succeeds, so it never points to a
                 // half-built slot.
-                gy = slot;
+                sharedSlot = slot;
             }
-            return gy;
+            return sharedSlot;
         }
         catch (Exception)
         {
