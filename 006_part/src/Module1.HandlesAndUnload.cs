@@ -330,7 +330,7 @@ internal partial class Module1
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
 
-        return (byte)(gCHandle.Target == null ? 1u : 0u) != 0;
+        return gCHandle.Target == null;
     }
 
     internal static unsafe PairedHandleSlot* AssignPairedHandleSlot(PairedHandleSlot* @this, PairedHandleSlot* obj)
@@ -607,13 +607,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void GetSegmentRange(NativeSegment* @this, double* dFreq, double* dEKt)
     {
-        double num = default;
-        double num2 = default;
+        double end = default;
+        double start = default;
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
-        ((ManagedSegment)gCHandle.Target).GetRange(ref num2, ref num);
-        *(double*)dFreq = num2;
-        *(double*)dEKt = num;
+        ((ManagedSegment)gCHandle.Target).GetRange(ref start, ref end);
+        *dFreq = start;
+        *dEKt = end;
     }
 
     internal static unsafe double GetSegmentValue(NativeSegment* @this, int nIdx)
@@ -752,13 +752,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void GetLineRange(NativeLine* @this, double* dFreq, double* dEKt)
     {
-        double num = default;
-        double num2 = default;
+        double end = default;
+        double start = default;
         System.IntPtr target = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle = (System.Runtime.InteropServices.GCHandle)target;
-        ((ManagedLine)gCHandle.Target).GetRange(ref num2, ref num);
-        *(double*)dFreq = num2;
-        *(double*)dEKt = num;
+        ((ManagedLine)gCHandle.Target).GetRange(ref start, ref end);
+        *dFreq = start;
+        *dEKt = end;
     }
 
     /// <summary>
@@ -775,7 +775,7 @@ internal partial class Module1
         System.IntPtr target2 = new System.IntPtr(*(int*)@this);
         System.Runtime.InteropServices.GCHandle gCHandle2 = (System.Runtime.InteropServices.GCHandle)target2;
         bool result2 = ((ManagedLine)gCHandle2.Target).Evaluate(item, dTol, ref result);
-        *(bool*)bReversed = result;
+        *bReversed = result;
         return result2;
     }
 
@@ -882,7 +882,7 @@ internal partial class Module1
         }
         if ((byte)result == 0)
         {
-            return (byte)1 != 0;
+            return true;
         }
 
         int result2;
@@ -896,7 +896,7 @@ internal partial class Module1
         }
         if ((byte)result2 != 0)
         {
-            return (byte)1 != 0;
+            return true;
         }
 
         int result3;

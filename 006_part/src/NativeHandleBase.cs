@@ -69,7 +69,7 @@ public abstract class NativeHandleBase : IDisposable
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool IsNullHandle()
 	{
-		return (byte)((Handle == null) ? 1 : 0) != 0;
+		return Handle == null;
 	}
 
 	/// <summary>
