@@ -157,14 +157,14 @@ public class CalibrationManagerTests
         ReportError reporter = new ReportError();
         ErrorReporterSlot reporterSlot = Root<ErrorReporterSlot>(reporter);
 
-        Assert.True(M.TryRunWithReporting(slot, &reporterSlot));
-        Assert.True(M.TrySetEnabledState(slot, true));
+        Assert.True(M.TrySetErrorReporter(slot, &reporterSlot));
+        Assert.True(M.TrySetShorthandConnectorGenders(slot, true));
         Assert.True(M.TrySetXmlSaveAllowed(slot, false));
-        Assert.True(M.TryGetEnabledState(slot));
+        Assert.True(M.TryGetShorthandConnectorGenders(slot));
         Assert.False(M.TryGetXmlSaveAllowed(slot));
-        Assert.True(M.TrySetEnabledState(slot, false));
+        Assert.True(M.TrySetShorthandConnectorGenders(slot, false));
         Assert.True(M.TrySetXmlSaveAllowed(slot, true));
-        Assert.False(M.TryGetEnabledState(slot));
+        Assert.False(M.TryGetShorthandConnectorGenders(slot));
         Assert.True(M.TryGetXmlSaveAllowed(slot));
         Assert.Same(reporter, M.ReadObjectSlot(slot).j());
     }
@@ -175,10 +175,10 @@ public class CalibrationManagerTests
         ObjectSlot* slot = M.GetSharedSlot();
         ReportError reporter = new ReportError();
         ErrorReporterSlot reporterSlot = Root<ErrorReporterSlot>(reporter);
-        Assert.True(M.TryRunWithReporting(slot, &reporterSlot));
+        Assert.True(M.TrySetErrorReporter(slot, &reporterSlot));
         ErrorReporterSlot notAReporter = Root<ErrorReporterSlot>("not a reporter");
 
-        Assert.False(M.TryRunWithReporting(slot, &notAReporter));
+        Assert.False(M.TrySetErrorReporter(slot, &notAReporter));
 
         ErrorCondition error = Assert.Single(reporter.GetErrorList());
         Assert.StartsWith("Unexpected error: ", error.Message);

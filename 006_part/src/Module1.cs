@@ -299,10 +299,10 @@ internal partial class Module1
     /// <summary>
     /// Writes the message kept for a failed load, then the exception, to the error output.
     /// </summary>
-    public static void LogException(string p0, Exception p1)
+    public static void LogException(string message, Exception ex)
     {
-        Console.Error.Write(p0);
-        Console.Error.WriteLine(p1);
+        Console.Error.Write(message);
+        Console.Error.WriteLine(ex);
     }
 
     [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
@@ -316,22 +316,22 @@ internal partial class Module1
     public static extern void FlushLog();
 
     /// <summary>
-    /// Writes a failure of the teardown (p1) and the exception that started it (p0).
+    /// Writes a failure of the teardown (teardownFailure) and the exception that started it (cause).
     /// </summary>
-    public static void LogNestedException(Exception p0, Exception p1)
+    public static void LogNestedException(Exception cause, Exception teardownFailure)
     {
-        Console.Error.WriteLine(p1);
-        Console.Error.WriteLine(p0);
+        Console.Error.WriteLine(teardownFailure);
+        Console.Error.WriteLine(cause);
     }
 
     /// <summary>
     /// The handler runs when this domain unloads or, for the default domain, when the process
     /// exits.
     /// </summary>
-    public static void RegisterHandler(EventHandler p0)
+    public static void RegisterHandler(EventHandler handler)
     {
-        AppDomain.CurrentDomain.DomainUnload += p0;
-        AppDomain.CurrentDomain.ProcessExit += p0;
+        AppDomain.CurrentDomain.DomainUnload += handler;
+        AppDomain.CurrentDomain.ProcessExit += handler;
     }
 
     [DllImport("nativert", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
@@ -447,7 +447,7 @@ internal partial class Module1
     /// exception; no exception leaves this method through the return path.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TryRunWithReporting(ObjectSlot* slot, ErrorReporterSlot* reporter)
+    internal static unsafe bool TrySetErrorReporter(ObjectSlot* slot, ErrorReporterSlot* reporter)
     {
         try
         {
@@ -473,7 +473,7 @@ internal partial class Module1
     /// reported error is the only way to tell these apart.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TryGetEnabledState(ObjectSlot* slot)
+    internal static unsafe bool TryGetShorthandConnectorGenders(ObjectSlot* slot)
     {
         try
         {
@@ -493,7 +493,7 @@ internal partial class Module1
     /// U1 on both the parameter and the return matches a native one-byte bool.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TrySetEnabledState(ObjectSlot* slot, [MarshalAs(UnmanagedType.U1)] bool value)
+    internal static unsafe bool TrySetShorthandConnectorGenders(ObjectSlot* slot, [MarshalAs(UnmanagedType.U1)] bool value)
     {
         try
         {
@@ -511,7 +511,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// As with TryGetEnabledState, false covers both "not allowed" and "read failed".
+    /// As with TryGetShorthandConnectorGenders, false covers both "not allowed" and "read failed".
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool TryGetXmlSaveAllowed(ObjectSlot* slot)

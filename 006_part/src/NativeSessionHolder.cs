@@ -2,19 +2,19 @@ using System.Runtime.CompilerServices;
 
 public class NativeSessionHolder : NativeHandleBase
 {
-	protected unsafe NativeSession* Session2;
+	protected unsafe NativeSession* SessionPointer;
 
 	/// <summary>
 	/// The session pointer is kept as passed, with no null check and no copy.
 	/// </summary>
 	public unsafe NativeSessionHolder(NativeSession* session)
 	{
-		Session2 = session;
+		SessionPointer = session;
 	}
 
 	public unsafe NativeSession* GetSession()
 	{
-		return Session2;
+		return SessionPointer;
 	}
 
 	[SpecialName]

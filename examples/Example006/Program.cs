@@ -125,10 +125,10 @@ static class Program
         // The cal kit manager's options.
         ObjectSlot* slot = Module1.GetSharedSlot();
         ErrorReporterSlot kitReporter = Root<ErrorReporterSlot>(reporter);
-        Console.WriteLine("Cal kit manager reporter set: {0}", Module1.TryRunWithReporting(slot, &kitReporter));
-        Module1.TrySetEnabledState(slot, bool.Parse(Get("shorthand-genders")));
+        Console.WriteLine("Cal kit manager reporter set: {0}", Module1.TrySetErrorReporter(slot, &kitReporter));
+        Module1.TrySetShorthandConnectorGenders(slot, bool.Parse(Get("shorthand-genders")));
         Module1.TrySetXmlSaveAllowed(slot, bool.Parse(Get("xml-save")));
-        Console.WriteLine("Shorthand connector genders: {0}, XML save of ECal kits: {1}", Module1.TryGetEnabledState(slot), Module1.TryGetXmlSaveAllowed(slot));
+        Console.WriteLine("Shorthand connector genders: {0}, XML save of ECal kits: {1}", Module1.TryGetShorthandConnectorGenders(slot), Module1.TryGetXmlSaveAllowed(slot));
 
         // A frequency line from the segments given as start:stop:points, matched against the same
         // line run backwards.
