@@ -1034,9 +1034,9 @@ internal partial class Module1
         {
             // The decrement result is captured before the uninitializers run, so only the caller
             // that takes activeDomainCount to zero calls FinalizeDomain.
-            bool flag = System.Threading.Interlocked.Decrement(ref activeDomainCount) == 0;
+            bool lastDomain = System.Threading.Interlocked.Decrement(ref activeDomainCount) == 0;
             RunUninitializers();
-            if (flag)
+            if (lastDomain)
             {
                 FinalizeDomain();
             }
@@ -1050,9 +1050,9 @@ internal partial class Module1
         try
         {
             // Same domain counting as OnUnloadEvent, but without the once-only gate.
-            bool flag = System.Threading.Interlocked.Decrement(ref activeDomainCount) == 0;
+            bool lastDomain = System.Threading.Interlocked.Decrement(ref activeDomainCount) == 0;
             Unload();
-            if (flag)
+            if (lastDomain)
             {
                 FinalizeDomain();
             }

@@ -197,9 +197,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe int InitProcessBlock()
 	{
-		bool expected = true;
 		int result = 0;
-		if (EnsureLockState() == expected)
+		if (EnsureLockState())
 		{
 			// 128 bytes hold 32 four-byte entries, which matches the size recorded below. The
 			// result is 0 when the lock state cannot be set up.
@@ -215,8 +214,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe int InitDomainBlock()
 	{
-		bool expected = true;
-		if (EnsureLockState() == expected)
+		if (EnsureLockState())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
 			domainBlockBegin = DuplicateBlock(intPtr.ToPointer());
