@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native half of the mixed-mode images of 001 and 006: the C/C++ runtime
  * functions their bridges call through DllImport("nativert"). Built by the build into
- * libnativert.so beside the assemblies. Only the functions a job calls are here.
+ * libnativert.so beside the assemblies. Only the functions the bridges reach are here.
  *
  * The bridges keep native pointers in 4-byte fields, as a 32-bit process does, so every block
  * handed out lies below 2 GiB, where a 32-bit process's heap lies, and is given back to the
