@@ -255,7 +255,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void ClearValueRange(NativeSizedPointer* first, NativeSizedPointer* last, NativeTrivialTen* allocator)
+    internal static unsafe void ClearValueRange(NativeSizedPointer* first, NativeSizedPointer* last, IntVectorAllocator* allocator)
     {
         if ((nint)first != (nint)last)
         {
@@ -379,7 +379,7 @@ internal partial class Module1
         {
             // Elements are destroyed before the block holding them is released. The fields are
             // zeroed even when begin was already null, so the record is always left empty.
-            DestroyListRange((NativeTypedArray*)first, (NativeTypedArray*)*(int*)((nint)storage + 8), (NativeTrivialTwelve*)storage, default(NativeArgument));
+            DestroyListRange((NativeTypedArray*)first, (NativeTypedArray*)*(int*)((nint)storage + 8), (TypedArrayAllocator*)storage, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)storage + 4));
         }
         *(int*)((nint)storage + 4) = 0;
@@ -392,7 +392,7 @@ internal partial class Module1
         uint first = (uint)*(int*)((nint)list + 4);
         if (first != 0u)
         {
-            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (NativeTrivialEleven*)list, default(NativeArgument));
+            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)list + 4));
         }
         *(int*)((nint)list + 4) = 0;
@@ -420,7 +420,7 @@ internal partial class Module1
         }
         // The record starts empty, with begin == end == block and the capacity end at block +
         // count * 16. For example, count 3 puts the capacity end at block + 48.
-        NativeTypedArray* block = a((NativeTrivialTwelve*)array, count);
+        NativeTypedArray* block = a((TypedArrayAllocator*)array, count);
         *(int*)((nint)array + 4) = (int)block;
         *(int*)((nint)array + 8) = (int)block;
         *(int*)((nint)array + 12) = (int)((int)count * 16 + (nint)block);
@@ -434,7 +434,7 @@ internal partial class Module1
         {
             // Elements are destroyed before their block is released, and the record is left empty
             // either way.
-            DestroyListRange((NativeTypedArray*)first, (NativeTypedArray*)*(int*)((nint)storage + 8), (NativeTrivialTwelve*)storage, default(NativeArgument));
+            DestroyListRange((NativeTypedArray*)first, (NativeTypedArray*)*(int*)((nint)storage + 8), (TypedArrayAllocator*)storage, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)storage + 4));
         }
         *(int*)((nint)storage + 4) = 0;
@@ -460,7 +460,7 @@ internal partial class Module1
         }
         // The record starts empty, with begin == end == block and the capacity end at block +
         // count * 20. For example, count 3 puts the capacity end at block + 60.
-        StridedSlot* block = a((NativeTrivialEleven*)list, count);
+        StridedSlot* block = a((StridedSlotAllocator*)list, count);
         *(int*)((nint)list + 4) = (int)block;
         *(int*)((nint)list + 8) = (int)block;
         *(int*)((nint)list + 12) = (int)((int)count * 20 + (nint)block);
@@ -474,7 +474,7 @@ internal partial class Module1
         {
             // The 20-byte slots are destroyed before their block is released, and the record is
             // left empty either way.
-            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (NativeTrivialEleven*)list, default(NativeArgument));
+            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)list + 4));
         }
         *(int*)((nint)list + 4) = 0;
@@ -485,10 +485,10 @@ internal partial class Module1
     internal static unsafe void DisposeArrayRange(NativeSecondTypedArray* owner, NativeTypedArray* first, NativeTypedArray* last)
     {
         // Destroys the records in place; the block holding them is not released.
-        DestroyListRange(first, last, (NativeTrivialTwelve*)owner, default(NativeArgument));
+        DestroyListRange(first, last, (TypedArrayAllocator*)owner, default(NativeArgument));
     }
 
-    internal static unsafe void FreeListBlock(NativeTrivialTwelve* allocator, NativeTypedArray* block, uint count)
+    internal static unsafe void FreeListBlock(TypedArrayAllocator* allocator, NativeTypedArray* block, uint count)
     {
         ReleaseMemory((void*)block);
     }
@@ -561,7 +561,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyArrayRangeWithCleanup(NativeSecondTypedArray* first, NativeSecondTypedArray* last, NativeTrivialEight* cleanup, NativeArgument tag)
+    internal static unsafe void DestroyArrayRangeWithCleanup(NativeSecondTypedArray* first, NativeSecondTypedArray* last, SecondTypedArrayAllocator* cleanup, NativeArgument tag)
     {
         if ((nint)first != (nint)last)
         {
@@ -572,7 +572,7 @@ internal partial class Module1
                 {
                     // Each 16-byte record owns a block of NativeTypedArray records, which are
                     // destroyed before that block is freed.
-                    DestroyListRange((NativeTypedArray*)begin, (NativeTypedArray*)*(int*)((nint)first + 8), (NativeTrivialTwelve*)first, default(NativeArgument));
+                    DestroyListRange((NativeTypedArray*)begin, (NativeTypedArray*)*(int*)((nint)first + 8), (TypedArrayAllocator*)first, default(NativeArgument));
                     ReleaseMemory((void*)*(int*)((nint)first + 4));
                 }
                 *(int*)((nint)first + 4) = 0;
@@ -584,7 +584,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyEntryRange(NativeValueSlot* first, NativeValueSlot* last, NativeTrivialNine* allocator, NativeArgument tag)
+    internal static unsafe void DestroyEntryRange(NativeValueSlot* first, NativeValueSlot* last, ValueSlotAllocator* allocator, NativeArgument tag)
     {
         if ((nint)first != (nint)last)
         {
@@ -753,7 +753,7 @@ internal partial class Module1
         {
             // Inner records are cleared before their block is released, and the record is left
             // empty either way.
-            a((NativeCountedPointer*)first, (NativeCountedPointer*)*(int*)((nint)buffer + 8), (NativeTrivialSeven*)buffer);
+            a((NativeCountedPointer*)first, (NativeCountedPointer*)*(int*)((nint)buffer + 8), (CountedPointerAllocator*)buffer);
             ReleaseMemory((void*)*(int*)((nint)buffer + 4));
         }
         *(int*)((nint)buffer + 4) = 0;
@@ -783,7 +783,7 @@ internal partial class Module1
                 // source 3, target 5, so records 3 and 4 are destroyed and end = begin + 48.
                 if ((uint)sourceCount <= (uint)targetCount)
                 {
-                    a(CopySlotRangeForward((NativeCountedPointer*)sourceBegin, (NativeCountedPointer*)sourceEnd, (NativeCountedPointer*)targetBegin), (NativeCountedPointer*)*(int*)((nint)target + 8), (NativeTrivialSeven*)target);
+                    a(CopySlotRangeForward((NativeCountedPointer*)sourceBegin, (NativeCountedPointer*)sourceEnd, (NativeCountedPointer*)targetBegin), (NativeCountedPointer*)*(int*)((nint)target + 8), (CountedPointerAllocator*)target);
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4) * 16 + *(int*)((nint)target + 4);
                 }
                 else
@@ -817,7 +817,7 @@ internal partial class Module1
                         // replaced.
                         if (targetBegin != 0)
                         {
-                            a((NativeCountedPointer*)targetBegin, (NativeCountedPointer*)targetEnd, (NativeTrivialSeven*)target);
+                            a((NativeCountedPointer*)targetBegin, (NativeCountedPointer*)targetEnd, (CountedPointerAllocator*)target);
                             ReleaseMemory((void*)*(int*)((nint)target + 4));
                         }
                         uint newCount = (uint)(*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4);
@@ -833,7 +833,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void AssignWithRollbackBuffer(NativeTrivialSeven* allocator, NativeCountedPointer* target, NativeCountedPointer* source)
+    internal static unsafe void AssignWithRollbackBuffer(CountedPointerAllocator* allocator, NativeCountedPointer* target, NativeCountedPointer* source)
     {
         NativeCountedPointer* saved = target;
         void* block = (void*)target;
@@ -916,7 +916,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void ReleaseSlotStorage(NativeTrivialTen* allocator, NativeSizedPointer* slot)
+    internal static unsafe void ReleaseSlotStorage(IntVectorAllocator* allocator, NativeSizedPointer* slot)
     {
         // Freeing and then zeroing all three fields leaves an empty slot that can be released
         // again without a second free.
@@ -930,12 +930,12 @@ internal partial class Module1
         *(int*)((nint)slot + 12) = 0;
     }
 
-    internal static unsafe void ReleaseCleanupBuffer(NativeTrivialEight* cleanup, NativeSecondTypedArray* storage)
+    internal static unsafe void ReleaseCleanupBuffer(SecondTypedArrayAllocator* cleanup, NativeSecondTypedArray* storage)
     {
         uint first = (uint)*(int*)((nint)storage + 4);
         if (first != 0u)
         {
-            DestroyListRange((NativeTypedArray*)first, (NativeTypedArray*)*(int*)((nint)storage + 8), (NativeTrivialTwelve*)storage, default(NativeArgument));
+            DestroyListRange((NativeTypedArray*)first, (NativeTypedArray*)*(int*)((nint)storage + 8), (TypedArrayAllocator*)storage, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)storage + 4));
         }
         *(int*)((nint)storage + 4) = 0;
@@ -965,7 +965,7 @@ internal partial class Module1
                 if ((uint)sourceCount <= (uint)targetCount)
                 {
                     NativeTypedArray* copiedEnd = CopyListRange((NativeTypedArray*)sourceBegin, (NativeTypedArray*)sourceEnd, (NativeTypedArray*)targetBegin);
-                    DestroyListRange(copiedEnd, (NativeTypedArray*)*(int*)((nint)target + 8), (NativeTrivialTwelve*)target, default(NativeArgument));
+                    DestroyListRange(copiedEnd, (NativeTypedArray*)*(int*)((nint)target + 8), (TypedArrayAllocator*)target, default(NativeArgument));
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4) * 16 + *(int*)((nint)target + 4);
                 }
                 else
@@ -992,7 +992,7 @@ internal partial class Module1
                     {
                         if (targetBegin != 0)
                         {
-                            DestroyListRange((NativeTypedArray*)targetBegin, (NativeTypedArray*)targetEnd, (NativeTrivialTwelve*)target, default(NativeArgument));
+                            DestroyListRange((NativeTypedArray*)targetBegin, (NativeTypedArray*)targetEnd, (TypedArrayAllocator*)target, default(NativeArgument));
                             ReleaseMemory((void*)*(int*)((nint)target + 4));
                         }
                         uint newCount = (uint)(*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4);
@@ -1009,7 +1009,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void DestroyListRange(NativeTypedArray* first, NativeTypedArray* last, NativeTrivialTwelve* allocator, NativeArgument tag)
+    internal static unsafe void DestroyListRange(NativeTypedArray* first, NativeTypedArray* last, TypedArrayAllocator* allocator, NativeArgument tag)
     {
         if ((nint)first != (nint)last)
         {
@@ -1020,7 +1020,7 @@ internal partial class Module1
                 {
                     // Each record owns a block of 20-byte slots, which are destroyed before the
                     // block is released.
-                    a((StridedSlot*)begin, (StridedSlot*)*(int*)((nint)first + 8), (NativeTrivialEleven*)first, default(NativeArgument));
+                    a((StridedSlot*)begin, (StridedSlot*)*(int*)((nint)first + 8), (StridedSlotAllocator*)first, default(NativeArgument));
                     ReleaseMemory((void*)*(int*)((nint)first + 4));
                 }
                 *(int*)((nint)first + 4) = 0;
@@ -1072,7 +1072,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void AssignWithRollbackSlots(NativeTrivialTen* allocator, NativeSizedPointer* target, NativeSizedPointer* source)
+    internal static unsafe void AssignWithRollbackSlots(IntVectorAllocator* allocator, NativeSizedPointer* target, NativeSizedPointer* source)
     {
         NativeSizedPointer* saved = target;
         void* block = (void*)target;
@@ -1094,7 +1094,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void AssignWithRollbackCleanup(NativeTrivialEight* cleanup, NativeSecondTypedArray* target, NativeSecondTypedArray* source)
+    internal static unsafe void AssignWithRollbackCleanup(SecondTypedArrayAllocator* cleanup, NativeSecondTypedArray* target, NativeSecondTypedArray* source)
     {
         NativeSecondTypedArray* saved = target;
         void* block = (void*)target;
@@ -1116,7 +1116,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void AssignWithRollbackAllocator(NativeTrivialTwelve* allocator, NativeTypedArray* target, NativeTypedArray* source)
+    internal static unsafe void AssignWithRollbackAllocator(TypedArrayAllocator* allocator, NativeTypedArray* target, NativeTypedArray* source)
     {
         NativeTypedArray* saved = target;
         void* block = (void*)target;
@@ -1138,12 +1138,12 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ReleaseAllocatorBuffer(NativeTrivialTwelve* allocator, NativeTypedArray* list)
+    internal static unsafe void ReleaseAllocatorBuffer(TypedArrayAllocator* allocator, NativeTypedArray* list)
     {
         uint first = (uint)*(int*)((nint)list + 4);
         if (first != 0u)
         {
-            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (NativeTrivialEleven*)list, default(NativeArgument));
+            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)list + 4));
         }
         *(int*)((nint)list + 4) = 0;
@@ -1175,7 +1175,7 @@ internal partial class Module1
                     // Target slots from copiedEnd to the old end are destroyed before end is set
                     // to begin + sourceCount * 20.
                     StridedSlot* copiedEnd = CopyStridedBackward((StridedSlot*)sourceBegin, (StridedSlot*)sourceEnd, (StridedSlot*)targetBegin);
-                    a(copiedEnd, (StridedSlot*)*(int*)((nint)target + 8), (NativeTrivialEleven*)target, default(NativeArgument));
+                    a(copiedEnd, (StridedSlot*)*(int*)((nint)target + 8), (StridedSlotAllocator*)target, default(NativeArgument));
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4)) / 20 * 20 + *(int*)((nint)target + 4);
                 }
                 else
@@ -1202,7 +1202,7 @@ internal partial class Module1
                     {
                         if (targetBegin != 0)
                         {
-                            a((StridedSlot*)targetBegin, (StridedSlot*)targetEnd, (NativeTrivialEleven*)target, default(NativeArgument));
+                            a((StridedSlot*)targetBegin, (StridedSlot*)targetEnd, (StridedSlotAllocator*)target, default(NativeArgument));
                             ReleaseMemory((void*)*(int*)((nint)target + 4));
                         }
                         uint newCount = (uint)((*(int*)((nint)source + 8) - *(int*)((nint)source + 4)) / 20);
@@ -1219,7 +1219,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void AssignWithRollbackEntries(NativeTrivialNine* allocator, NativeValueSlot* target, NativeValueSlot* source)
+    internal static unsafe void AssignWithRollbackEntries(ValueSlotAllocator* allocator, NativeValueSlot* target, NativeValueSlot* source)
     {
         NativeValueSlot* saved = target;
         void* block = (void*)target;

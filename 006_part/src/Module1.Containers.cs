@@ -48,12 +48,12 @@ internal partial class Module1
         return block;
     }
 
-    internal static unsafe NativeTypedArray* a(NativeTrivialTwelve* allocator, uint count)
+    internal static unsafe NativeTypedArray* a(TypedArrayAllocator* allocator, uint count)
     {
         return (NativeTypedArray*)AllocateElements(count, 16);
     }
 
-    internal static unsafe StridedSlot* a(NativeTrivialEleven* allocator, uint count)
+    internal static unsafe StridedSlot* a(StridedSlotAllocator* allocator, uint count)
     {
         return (StridedSlot*)AllocateElements(count, 20);
     }
@@ -404,7 +404,7 @@ internal partial class Module1
     /// <summary>
     /// Range destroyers: each element gives back what it owns, in place.
     /// </summary>
-    internal static unsafe void a(NativeCountedPointer* first, NativeCountedPointer* last, NativeTrivialSeven* allocator)
+    internal static unsafe void a(NativeCountedPointer* first, NativeCountedPointer* last, CountedPointerAllocator* allocator)
     {
         for (; first != last; first = (NativeCountedPointer*)((nint)first + 16))
         {
@@ -412,12 +412,12 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyElementRange(uint first, int last, NativeTrivialSeven* allocator)
+    internal static unsafe void DestroyElementRange(uint first, int last, CountedPointerAllocator* allocator)
     {
         a((NativeCountedPointer*)first, (NativeCountedPointer*)last, allocator);
     }
 
-    internal static unsafe void a(StridedSlot* first, StridedSlot* last, NativeTrivialEleven* allocator, NativeArgument tag)
+    internal static unsafe void a(StridedSlot* first, StridedSlot* last, StridedSlotAllocator* allocator, NativeArgument tag)
     {
         for (; first != last; first = (StridedSlot*)((nint)first + 20))
         {
@@ -426,7 +426,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyTypedRange(uint first, int last, NativeTrivialEleven* allocator, NativeArgument tag)
+    internal static unsafe void DestroyTypedRange(uint first, int last, StridedSlotAllocator* allocator, NativeArgument tag)
     {
         a((StridedSlot*)first, (StridedSlot*)last, allocator, tag);
     }
@@ -444,7 +444,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyValueSlot(NativeValueSlot* slot)
     {
-        DestroyEntryRange(slot, (NativeValueSlot*)((nint)slot + 16), (NativeTrivialNine*)slot, default(NativeArgument));
+        DestroyEntryRange(slot, (NativeValueSlot*)((nint)slot + 16), (ValueSlotAllocator*)slot, default(NativeArgument));
     }
 
     /// <summary>
@@ -467,7 +467,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void a(NativeElementArray* target)
     {
-        a((NativeCountedPointer*)First(target), (NativeCountedPointer*)Last(target), (NativeTrivialSeven*)target);
+        a((NativeCountedPointer*)First(target), (NativeCountedPointer*)Last(target), (CountedPointerAllocator*)target);
         *(int*)((nint)target + 8) = First(target);
     }
 
@@ -478,13 +478,13 @@ internal partial class Module1
 
     internal static unsafe void a(NativeSecondTypedArray* target)
     {
-        DestroyListRange((NativeTypedArray*)First(target), (NativeTypedArray*)Last(target), (NativeTrivialTwelve*)target, default(NativeArgument));
+        DestroyListRange((NativeTypedArray*)First(target), (NativeTypedArray*)Last(target), (TypedArrayAllocator*)target, default(NativeArgument));
         *(int*)((nint)target + 8) = First(target);
     }
 
     internal static unsafe void a(NativeTypedArray* target)
     {
-        a((StridedSlot*)First(target), (StridedSlot*)Last(target), (NativeTrivialEleven*)target, default(NativeArgument));
+        a((StridedSlot*)First(target), (StridedSlot*)Last(target), (StridedSlotAllocator*)target, default(NativeArgument));
         *(int*)((nint)target + 8) = First(target);
     }
 

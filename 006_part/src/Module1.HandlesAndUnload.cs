@@ -434,7 +434,7 @@ internal partial class Module1
         if (num != 0)
         {
             NativeArgument arg = default;
-            FreeHandleRange((NativeHandleEntry*)num, (NativeHandleEntry*)(*(int*)((nint)@this + 8)), (NativeTrivialThirteen*)@this, arg);
+            FreeHandleRange((NativeHandleEntry*)num, (NativeHandleEntry*)(*(int*)((nint)@this + 8)), (HandleEntryAllocator*)@this, arg);
             ReleaseMemory((void*)(*(int*)((nint)@this + 4)));
         }
         *(int*)((nint)@this + 4) = 0;
@@ -445,10 +445,10 @@ internal partial class Module1
     internal static unsafe void DestroyRange(NativeHandleVector* @this, NativeHandleEntry* first, NativeHandleEntry* last)
     {
         NativeArgument arg = default;
-        FreeHandleRange(first, last, (NativeTrivialThirteen*)@this, arg);
+        FreeHandleRange(first, last, (HandleEntryAllocator*)@this, arg);
     }
 
-    internal static unsafe void FreeHandleEntryBlock(NativeTrivialThirteen* @this, NativeHandleEntry* ptr, uint count)
+    internal static unsafe void FreeHandleEntryBlock(HandleEntryAllocator* @this, NativeHandleEntry* ptr, uint count)
     {
         ReleaseMemory((void*)ptr);
     }
@@ -458,7 +458,7 @@ internal partial class Module1
     /// 0x1018, the handles at 0x1004, 0x100C and 0x1014 are freed. An empty range frees nothing.
     /// last must be reachable from first in 8-byte steps, or the loop never stops.
     /// </summary>
-    internal static unsafe void FreeHandleRange(NativeHandleEntry* first, NativeHandleEntry* last, NativeTrivialThirteen* alVal, NativeArgument arg)
+    internal static unsafe void FreeHandleRange(NativeHandleEntry* first, NativeHandleEntry* last, HandleEntryAllocator* alVal, NativeArgument arg)
     {
         if ((nint)first != (nint)last)
         {
@@ -486,7 +486,7 @@ internal partial class Module1
         *(int*)p = 0;
     }
 
-    internal static unsafe void FreeHandleAt(NativeTrivialThirteen* @this, NativeHandleEntry* _Ptr)
+    internal static unsafe void FreeHandleAt(HandleEntryAllocator* @this, NativeHandleEntry* _Ptr)
     {
         void* p = (void*)((nint)_Ptr + 4);
         System.IntPtr target = new System.IntPtr(*(int*)p);

@@ -24,7 +24,7 @@ internal struct NativeSecondTypedArray
 		if (num != 0)
 		{
 			NativeArgument argument = default(NativeArgument);
-			Module1.DestroyListRange((NativeTypedArray*)num, (NativeTypedArray*)(*(int*)((byte*)_this + 8)), (NativeTrivialTwelve*)_this, argument);
+			Module1.DestroyListRange((NativeTypedArray*)num, (NativeTypedArray*)(*(int*)((byte*)_this + 8)), (TypedArrayAllocator*)_this, argument);
 			Module1.ReleaseMemory((void*)(*(int*)((byte*)_this + 4)));
 		}
 		*(int*)((byte*)_this + 4) = 0;

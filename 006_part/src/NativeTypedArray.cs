@@ -23,7 +23,7 @@ internal struct NativeTypedArray
 		if (num != 0)
 		{
 			NativeArgument argument = default(NativeArgument);
-			Module1.DestroyTypedRange(num, *(int*)((byte*)_this + 8), (NativeTrivialEleven*)_this, argument);
+			Module1.DestroyTypedRange(num, *(int*)((byte*)_this + 8), (StridedSlotAllocator*)_this, argument);
 			Module1.ReleaseMemory((void*)(*(int*)((byte*)_this + 4)));
 		}
 		*(int*)((byte*)_this + 4) = 0;

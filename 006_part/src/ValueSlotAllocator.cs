@@ -1,16 +1,16 @@
 using Microsoft.VisualC;
 using System.Runtime.CompilerServices;
 
-[NativeCppClass]
 [DebugInfoInPDB]
 [MiscellaneousBits(64)]
-internal struct NativeTrivialTwelve
+[NativeCppClass]
+internal struct ValueSlotAllocator
 {
 	/// <summary>
 	/// CopyFrom is empty, so copying this struct needs no member work.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeTrivialTwelve* _this, NativeTrivialTwelve* other)
+	public static unsafe void CopyFrom(ValueSlotAllocator* _this, ValueSlotAllocator* other)
 	{
 	}
 }

@@ -1,16 +1,16 @@
 using Microsoft.VisualC;
 using System.Runtime.CompilerServices;
 
-[DebugInfoInPDB]
-[NativeCppClass]
 [MiscellaneousBits(64)]
-internal struct NativeTrivialEleven
+[NativeCppClass]
+[DebugInfoInPDB]
+internal struct IntVectorAllocator
 {
 	/// <summary>
 	/// CopyFrom is empty, so copying this struct needs no member work.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeTrivialEleven* _this, NativeTrivialEleven* other)
+	public static unsafe void CopyFrom(IntVectorAllocator* _this, IntVectorAllocator* other)
 	{
 	}
 }

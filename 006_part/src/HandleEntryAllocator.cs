@@ -1,16 +1,16 @@
 using Microsoft.VisualC;
 using System.Runtime.CompilerServices;
 
-[MiscellaneousBits(64)]
 [NativeCppClass]
 [DebugInfoInPDB]
-internal struct NativeTrivialTen
+[MiscellaneousBits(64)]
+internal struct HandleEntryAllocator
 {
 	/// <summary>
 	/// CopyFrom is empty, so copying this struct needs no member work.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeTrivialTen* _this, NativeTrivialTen* other)
+	public static unsafe void CopyFrom(HandleEntryAllocator* _this, HandleEntryAllocator* other)
 	{
 	}
 }

@@ -2,15 +2,15 @@ using Microsoft.VisualC;
 using System.Runtime.CompilerServices;
 
 [DebugInfoInPDB]
-[MiscellaneousBits(64)]
 [NativeCppClass]
-internal struct NativeTrivialSeven
+[MiscellaneousBits(64)]
+internal struct StridedSlotAllocator
 {
 	/// <summary>
 	/// CopyFrom is empty, so copying this struct needs no member work.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeTrivialSeven* _this, NativeTrivialSeven* other)
+	public static unsafe void CopyFrom(StridedSlotAllocator* _this, StridedSlotAllocator* other)
 	{
 	}
 }

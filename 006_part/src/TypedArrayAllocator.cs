@@ -4,13 +4,13 @@ using System.Runtime.CompilerServices;
 [NativeCppClass]
 [DebugInfoInPDB]
 [MiscellaneousBits(64)]
-internal struct NativeTrivialEight
+internal struct TypedArrayAllocator
 {
 	/// <summary>
 	/// CopyFrom is empty, so copying this struct needs no member work.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeTrivialEight* _this, NativeTrivialEight* other)
+	public static unsafe void CopyFrom(TypedArrayAllocator* _this, TypedArrayAllocator* other)
 	{
 	}
 }
