@@ -48,7 +48,7 @@ public unsafe class CalibrationContainersTests
     // A vector of 16-byte values, each value's first int given.
     private static void FillValues(int* record, params int[] values)
     {
-        M.b((NativeCountedPointer*)record, (uint)values.Length);
+        M.TryAllocate((NativeCountedPointer*)record, (uint)values.Length);
         foreach (int value in values)
         {
             *(int*)record[2] = value;
@@ -65,7 +65,7 @@ public unsafe class CalibrationContainersTests
     private static int* NewBuffer(int capacity, params int[][] lists)
     {
         int* buffer = NewRecord();
-        M.b((NativeElementArray*)buffer, (uint)capacity);
+        M.TryAllocate((NativeElementArray*)buffer, (uint)capacity);
         foreach (int[] list in lists)
         {
             FillValues((int*)buffer[2], list);
@@ -186,7 +186,7 @@ public unsafe class CalibrationContainersTests
             int* slot = (int*)source[2];
             slot[0] = (int)shared;
             slot[1] = slot[2] = slot[3] = slot[4] = 0;
-            M.a(new[] { i, i + 1 }, (NativeSizedPointer*)(slot + 1));
+            M.AppendAll(new[] { i, i + 1 }, (NativeSizedPointer*)(slot + 1));
             *shared += 1;
             source[2] += 20;
         }

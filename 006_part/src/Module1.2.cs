@@ -72,37 +72,37 @@ internal partial class Module1
 
     internal static unsafe BucketHandle* ResetBucket(BucketHandle* handle)
     {
-        lr(handle);
+        CreateHandle(handle);
         return handle;
     }
 
     internal static unsafe BucketHandle* ReleaseBucket(BucketHandle* handle)
     {
-        b(handle);
+        DestroyHandle(handle);
         return handle;
     }
 
     internal static unsafe EntryHandle* ResetEntryHandle(EntryHandle* handle)
     {
-        ls(handle);
+        CreateHandle(handle);
         return handle;
     }
 
     internal static unsafe EntryHandle* ReleaseEntryHandle(EntryHandle* handle)
     {
-        b(handle);
+        DestroyHandle(handle);
         return handle;
     }
 
     internal static unsafe SlotHandle* ResetSlotHandle(SlotHandle* handle)
     {
-        lt(handle);
+        CreateHandle(handle);
         return handle;
     }
 
     internal static unsafe SlotHandle* ReleaseSlotHandle(SlotHandle* handle)
     {
-        b(handle);
+        DestroyHandle(handle);
         return handle;
     }
 
@@ -214,8 +214,8 @@ internal partial class Module1
             uint count = (uint)source.Length;
             // (end - begin) >> 4 counts 16-byte records; end - begin = 48 gives 3.
             uint existing = (uint)(*(int*)((nint)storage + 8) - *(int*)((nint)storage + 4) >> 4);
-            // a receives the combined count before any new record is written.
-            a(storage, existing + count);
+            // Resize receives the combined count before any new record is written.
+            Resize(storage, existing + count);
             index = 0u;
             if (0u < count)
             {
@@ -226,7 +226,7 @@ internal partial class Module1
                 {
                     // Every inner array must be non-null; .Length on a null array throws
                     // NullReferenceException.
-                    b(*(int*)((nint)storage + 4) + offset, (uint)source[(int)index].Length);
+                    ResizeVectorOfVectors(*(int*)((nint)storage + 4) + offset, (uint)source[(int)index].Length);
                     index = index + 1u;
                     offset = offset + 16;
                 }
@@ -246,7 +246,7 @@ internal partial class Module1
             {
                 // Forward order: with overlap, destination must not lie inside (first, last).
                 // Returns one past the last record written.
-                b(target, source);
+                Assign(target, source);
                 target = (NativeSizedPointer*)((nint)target + 16);
                 source = (NativeSizedPointer*)((nint)source + 16);
             }
@@ -359,12 +359,12 @@ internal partial class Module1
         if ((nint)first != (nint)last)
         {
             // Every slot receives the same value. Its first 4 bytes go through MergeObjects, and
-            // the 16 bytes from +4 go through b.
+            // the 16 bytes from +4 go through Assign.
             StridedSlot* valueTail = (StridedSlot*)((nint)value + 4);
             do
             {
                 MergeObjects((NativeHandleWrapper*)current, (NativeHandleWrapper*)value);
-                b((NativeSizedPointer*)((nint)current + 4), (NativeSizedPointer*)valueTail);
+                Assign((NativeSizedPointer*)((nint)current + 4), (NativeSizedPointer*)valueTail);
                 // StridedSlot records are 20 bytes apart.
                 current = (StridedSlot*)((nint)current + 20);
             }
@@ -392,7 +392,7 @@ internal partial class Module1
         uint first = (uint)*(int*)((nint)list + 4);
         if (first != 0u)
         {
-            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
+            DestroyRange((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)list + 4));
         }
         *(int*)((nint)list + 4) = 0;
@@ -413,14 +413,14 @@ internal partial class Module1
             return false;
         }
         // 268435455 is the largest count whose byte size still fits in 32 bits: 268435455 * 16 =
-        // 4294967280. Larger counts go to ar() before any allocation is attempted.
+        // 4294967280. Larger counts go to ThrowLengthError() before any allocation is attempted.
         if (268435455u < count)
         {
-            ar();
+            ThrowLengthError();
         }
         // The record starts empty, with begin == end == block and the capacity end at block +
         // count * 16. For example, count 3 puts the capacity end at block + 48.
-        NativeTypedArray* block = a((TypedArrayAllocator*)array, count);
+        NativeTypedArray* block = Allocate((TypedArrayAllocator*)array, count);
         *(int*)((nint)array + 4) = (int)block;
         *(int*)((nint)array + 8) = (int)block;
         *(int*)((nint)array + 12) = (int)((int)count * 16 + (nint)block);
@@ -453,14 +453,14 @@ internal partial class Module1
             return false;
         }
         // 214748364 is the largest count whose byte size still fits in 32 bits: 214748364 * 20 =
-        // 4294967280. Larger counts go to aw() before any allocation is attempted.
+        // 4294967280. Larger counts go to ThrowListLengthError() before any allocation is attempted.
         if (214748364u < count)
         {
-            aw();
+            ThrowListLengthError();
         }
         // The record starts empty, with begin == end == block and the capacity end at block +
         // count * 20. For example, count 3 puts the capacity end at block + 60.
-        StridedSlot* block = a((StridedSlotAllocator*)list, count);
+        StridedSlot* block = Allocate((StridedSlotAllocator*)list, count);
         *(int*)((nint)list + 4) = (int)block;
         *(int*)((nint)list + 8) = (int)block;
         *(int*)((nint)list + 12) = (int)((int)count * 20 + (nint)block);
@@ -474,7 +474,7 @@ internal partial class Module1
         {
             // The 20-byte slots are destroyed before their block is released, and the record is
             // left empty either way.
-            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
+            DestroyRange((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)list + 4));
         }
         *(int*)((nint)list + 4) = 0;
@@ -509,7 +509,7 @@ internal partial class Module1
             int offset;
             uint count = (uint)source.Length;
             uint existing = (uint)(*(int*)((nint)storage + 8) - *(int*)((nint)storage + 4) >> 4);
-            a(storage, existing + count);
+            Resize(storage, existing + count);
             index = 0u;
             if (0u < count)
             {
@@ -524,8 +524,8 @@ internal partial class Module1
                     {
                         // The slot's current int count, (end - begin) >> 2, plus the inner length.
                         // Example: 12 bytes (3 ints) plus 5 new gives 8.
-                        a(slot, (uint)(inner.Length + (*(int*)((nint)slot + 8) - *(int*)((nint)slot + 4) >> 2)));
-                        a((IEnumerable<int>)inner, slot);
+                        Reserve(slot, (uint)(inner.Length + (*(int*)((nint)slot + 8) - *(int*)((nint)slot + 4) >> 2)));
+                        AppendAll((IEnumerable<int>)inner, slot);
                     }
                     index = index + 1u;
                     offset = offset + 16;
@@ -543,7 +543,7 @@ internal partial class Module1
             int offset;
             uint count = (uint)source.Length;
             uint existing = (uint)(*(int*)((nint)storage + 8) - *(int*)((nint)storage + 4) >> 4);
-            a(storage, existing + count);
+            Resize(storage, existing + count);
             index = 0u;
             if (0u < count)
             {
@@ -552,7 +552,7 @@ internal partial class Module1
                 {
                     // Every inner array must be non-null; .Length on a null array throws
                     // NullReferenceException.
-                    a(*(int*)((nint)storage + 4) + offset, (uint)source[(int)index].Length);
+                    ResizeStringVector(*(int*)((nint)storage + 4) + offset, (uint)source[(int)index].Length);
                     index = index + 1u;
                     offset = offset + 16;
                 }
@@ -725,7 +725,7 @@ internal partial class Module1
     {
         NativeElementArray* saved = target;
         void* block = (void*)target;
-        // completed is set only after the assignment returns. The finally block calls b with the
+        // completed is set only after the assignment returns. The finally block calls PlacementDelete with the
         // target only when the assignment threw. A null target skips the assignment and still
         // counts as completed.
         bool completed = false;
@@ -733,7 +733,7 @@ internal partial class Module1
         {
             if (target != null)
             {
-                b(target, source);
+                ConstructCopy(target, source);
             }
             completed = true;
         }
@@ -741,7 +741,7 @@ internal partial class Module1
         {
             if (!completed)
             {
-                b((void*)saved, block);
+                PlacementDelete((void*)saved, block);
             }
         }
     }
@@ -753,7 +753,7 @@ internal partial class Module1
         {
             // Inner records are cleared before their block is released, and the record is left
             // empty either way.
-            a((NativeCountedPointer*)first, (NativeCountedPointer*)*(int*)((nint)buffer + 8), (CountedPointerAllocator*)buffer);
+            DestroyRange((NativeCountedPointer*)first, (NativeCountedPointer*)*(int*)((nint)buffer + 8), (CountedPointerAllocator*)buffer);
             ReleaseMemory((void*)*(int*)((nint)buffer + 4));
         }
         *(int*)((nint)buffer + 4) = 0;
@@ -771,7 +771,7 @@ internal partial class Module1
             int sourceCount = sourceEnd - sourceBegin >> 4;
             if (sourceCount == 0)
             {
-                a(target);
+                Clear(target);
             }
             else
             {
@@ -783,7 +783,7 @@ internal partial class Module1
                 // source 3, target 5, so records 3 and 4 are destroyed and end = begin + 48.
                 if ((uint)sourceCount <= (uint)targetCount)
                 {
-                    a(CopySlotRangeForward((NativeCountedPointer*)sourceBegin, (NativeCountedPointer*)sourceEnd, (NativeCountedPointer*)targetBegin), (NativeCountedPointer*)*(int*)((nint)target + 8), (CountedPointerAllocator*)target);
+                    DestroyRange(CopySlotRangeForward((NativeCountedPointer*)sourceBegin, (NativeCountedPointer*)sourceEnd, (NativeCountedPointer*)targetBegin), (NativeCountedPointer*)*(int*)((nint)target + 8), (CountedPointerAllocator*)target);
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4) * 16 + *(int*)((nint)target + 4);
                 }
                 else
@@ -808,7 +808,7 @@ internal partial class Module1
                         int sourceFirst = *(int*)((nint)source + 4);
                         NativeCountedPointer* sourceMiddle = (NativeCountedPointer*)(targetCount * 16 + sourceFirst);
                         CopySlotRangeForward((NativeCountedPointer*)sourceFirst, sourceMiddle, (NativeCountedPointer*)targetBegin);
-                        *(int*)((nint)target + 8) = (int)a(target, sourceMiddle, (NativeCountedPointer*)*(int*)((nint)source + 8), (NativeCountedPointer*)*(int*)((nint)target + 8));
+                        *(int*)((nint)target + 8) = (int)UninitializedCopy(target, sourceMiddle, (NativeCountedPointer*)*(int*)((nint)source + 8), (NativeCountedPointer*)*(int*)((nint)target + 8));
                     }
                     else
                     {
@@ -817,14 +817,14 @@ internal partial class Module1
                         // replaced.
                         if (targetBegin != 0)
                         {
-                            a((NativeCountedPointer*)targetBegin, (NativeCountedPointer*)targetEnd, (CountedPointerAllocator*)target);
+                            DestroyRange((NativeCountedPointer*)targetBegin, (NativeCountedPointer*)targetEnd, (CountedPointerAllocator*)target);
                             ReleaseMemory((void*)*(int*)((nint)target + 4));
                         }
                         uint newCount = (uint)(*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4);
-                        // The end field is written only when b returns true.
-                        if (b(target, newCount))
+                        // The end field is written only when TryAllocate returns true.
+                        if (TryAllocate(target, newCount))
                         {
-                            *(int*)((nint)target + 8) = (int)a(target, (NativeCountedPointer*)*(int*)((nint)source + 4), (NativeCountedPointer*)*(int*)((nint)source + 8), (NativeCountedPointer*)*(int*)((nint)target + 4));
+                            *(int*)((nint)target + 8) = (int)UninitializedCopy(target, (NativeCountedPointer*)*(int*)((nint)source + 4), (NativeCountedPointer*)*(int*)((nint)source + 8), (NativeCountedPointer*)*(int*)((nint)target + 4));
                         }
                     }
                 }
@@ -842,7 +842,7 @@ internal partial class Module1
         {
             if (target != null)
             {
-                b(target, source);
+                ConstructCopy(target, source);
             }
             completed = true;
         }
@@ -850,7 +850,7 @@ internal partial class Module1
         {
             if (!completed)
             {
-                b((void*)saved, block);
+                PlacementDelete((void*)saved, block);
             }
         }
     }
@@ -865,7 +865,7 @@ internal partial class Module1
             int sourceCount = sourceEnd - sourceBegin >> 4;
             if (sourceCount == 0)
             {
-                c(target);
+                Clear(target);
             }
             else
             {
@@ -875,7 +875,7 @@ internal partial class Module1
                 // back.
                 if ((uint)sourceCount <= (uint)targetCount)
                 {
-                    b((BufferIterator*)sourceBegin, (BufferIterator*)sourceEnd, (BufferIterator*)targetBegin);
+                    CopyPlainRange((BufferIterator*)sourceBegin, (BufferIterator*)sourceEnd, (BufferIterator*)targetBegin);
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4) * 16 + *(int*)((nint)target + 4);
                 }
                 else
@@ -893,8 +893,8 @@ internal partial class Module1
                     {
                         int sourceFirst = *(int*)((nint)source + 4);
                         BufferIterator* sourceMiddle = (BufferIterator*)(targetCount * 16 + sourceFirst);
-                        b((BufferIterator*)sourceFirst, sourceMiddle, (BufferIterator*)targetBegin);
-                        *(int*)((nint)target + 8) = (int)a(target, sourceMiddle, (BufferIterator*)*(int*)((nint)source + 8), (BufferIterator*)*(int*)((nint)target + 8));
+                        CopyPlainRange((BufferIterator*)sourceFirst, sourceMiddle, (BufferIterator*)targetBegin);
+                        *(int*)((nint)target + 8) = (int)UninitializedCopy(target, sourceMiddle, (BufferIterator*)*(int*)((nint)source + 8), (BufferIterator*)*(int*)((nint)target + 8));
                     }
                     else
                     {
@@ -905,9 +905,9 @@ internal partial class Module1
                             ReleaseMemory((void*)targetBegin);
                         }
                         uint newCount = (uint)(*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4);
-                        if (b(target, newCount))
+                        if (TryAllocate(target, newCount))
                         {
-                            *(int*)((nint)target + 8) = (int)a(target, (BufferIterator*)*(int*)((nint)source + 4), (BufferIterator*)*(int*)((nint)source + 8), (BufferIterator*)*(int*)((nint)target + 4));
+                            *(int*)((nint)target + 8) = (int)UninitializedCopy(target, (BufferIterator*)*(int*)((nint)source + 4), (BufferIterator*)*(int*)((nint)source + 8), (BufferIterator*)*(int*)((nint)target + 4));
                         }
                     }
                 }
@@ -953,7 +953,7 @@ internal partial class Module1
             int sourceCount = sourceEnd - sourceBegin >> 4;
             if (sourceCount == 0)
             {
-                a(target);
+                Clear(target);
             }
             else
             {
@@ -986,7 +986,7 @@ internal partial class Module1
                         int sourceFirst = *(int*)((nint)source + 4);
                         NativeTypedArray* sourceMiddle = (NativeTypedArray*)(targetCount * 16 + sourceFirst);
                         CopyListRange((NativeTypedArray*)sourceFirst, sourceMiddle, (NativeTypedArray*)targetBegin);
-                        *(int*)((nint)target + 8) = (int)a(target, sourceMiddle, (NativeTypedArray*)*(int*)((nint)source + 8), (NativeTypedArray*)*(int*)((nint)target + 8));
+                        *(int*)((nint)target + 8) = (int)UninitializedCopy(target, sourceMiddle, (NativeTypedArray*)*(int*)((nint)source + 8), (NativeTypedArray*)*(int*)((nint)target + 8));
                     }
                     else
                     {
@@ -1000,7 +1000,7 @@ internal partial class Module1
                         // sourceCount == 0 branch above already excludes that.
                         if (TryAllocateArray(target, newCount))
                         {
-                            *(int*)((nint)target + 8) = (int)a(target, (NativeTypedArray*)*(int*)((nint)source + 4), (NativeTypedArray*)*(int*)((nint)source + 8), (NativeTypedArray*)*(int*)((nint)target + 4));
+                            *(int*)((nint)target + 8) = (int)UninitializedCopy(target, (NativeTypedArray*)*(int*)((nint)source + 4), (NativeTypedArray*)*(int*)((nint)source + 8), (NativeTypedArray*)*(int*)((nint)target + 4));
                         }
                     }
                 }
@@ -1020,7 +1020,7 @@ internal partial class Module1
                 {
                     // Each record owns a block of 20-byte slots, which are destroyed before the
                     // block is released.
-                    a((StridedSlot*)begin, (StridedSlot*)*(int*)((nint)first + 8), (StridedSlotAllocator*)first, default(NativeArgument));
+                    DestroyRange((StridedSlot*)begin, (StridedSlot*)*(int*)((nint)first + 8), (StridedSlotAllocator*)first, default(NativeArgument));
                     ReleaseMemory((void*)*(int*)((nint)first + 4));
                 }
                 *(int*)((nint)first + 4) = 0;
@@ -1081,7 +1081,7 @@ internal partial class Module1
         {
             if (target != null)
             {
-                a(target, source);
+                ConstructCopy(target, source);
             }
             completed = true;
         }
@@ -1089,7 +1089,7 @@ internal partial class Module1
         {
             if (!completed)
             {
-                b((void*)saved, block);
+                PlacementDelete((void*)saved, block);
             }
         }
     }
@@ -1103,7 +1103,7 @@ internal partial class Module1
         {
             if (target != null)
             {
-                b(target, source);
+                ConstructCopy(target, source);
             }
             completed = true;
         }
@@ -1111,7 +1111,7 @@ internal partial class Module1
         {
             if (!completed)
             {
-                b((void*)saved, block);
+                PlacementDelete((void*)saved, block);
             }
         }
     }
@@ -1125,7 +1125,7 @@ internal partial class Module1
         {
             if (target != null)
             {
-                b(target, source);
+                ConstructCopy(target, source);
             }
             completed = true;
         }
@@ -1133,7 +1133,7 @@ internal partial class Module1
         {
             if (!completed)
             {
-                b((void*)saved, block);
+                PlacementDelete((void*)saved, block);
             }
         }
     }
@@ -1143,7 +1143,7 @@ internal partial class Module1
         uint first = (uint)*(int*)((nint)list + 4);
         if (first != 0u)
         {
-            a((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
+            DestroyRange((StridedSlot*)first, (StridedSlot*)*(int*)((nint)list + 8), (StridedSlotAllocator*)list, default(NativeArgument));
             ReleaseMemory((void*)*(int*)((nint)list + 4));
         }
         *(int*)((nint)list + 4) = 0;
@@ -1163,7 +1163,7 @@ internal partial class Module1
             int sourceCount = (sourceEnd - sourceBegin) / 20;
             if (sourceCount == 0)
             {
-                a(target);
+                Clear(target);
             }
             else
             {
@@ -1175,7 +1175,7 @@ internal partial class Module1
                     // Target slots from copiedEnd to the old end are destroyed before end is set
                     // to begin + sourceCount * 20.
                     StridedSlot* copiedEnd = CopyStridedBackward((StridedSlot*)sourceBegin, (StridedSlot*)sourceEnd, (StridedSlot*)targetBegin);
-                    a(copiedEnd, (StridedSlot*)*(int*)((nint)target + 8), (StridedSlotAllocator*)target, default(NativeArgument));
+                    DestroyRange(copiedEnd, (StridedSlot*)*(int*)((nint)target + 8), (StridedSlotAllocator*)target, default(NativeArgument));
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4)) / 20 * 20 + *(int*)((nint)target + 4);
                 }
                 else
@@ -1196,13 +1196,13 @@ internal partial class Module1
                         // The first targetCount slots are assigned in place, and the rest, from
                         // sourceMiddle on, are built past the old end.
                         CopyStridedBackward((StridedSlot*)sourceFirst, sourceMiddle, (StridedSlot*)targetBegin);
-                        *(int*)((nint)target + 8) = (int)a(target, sourceMiddle, (StridedSlot*)*(int*)((nint)source + 8), (StridedSlot*)*(int*)((nint)target + 8));
+                        *(int*)((nint)target + 8) = (int)UninitializedCopy(target, sourceMiddle, (StridedSlot*)*(int*)((nint)source + 8), (StridedSlot*)*(int*)((nint)target + 8));
                     }
                     else
                     {
                         if (targetBegin != 0)
                         {
-                            a((StridedSlot*)targetBegin, (StridedSlot*)targetEnd, (StridedSlotAllocator*)target, default(NativeArgument));
+                            DestroyRange((StridedSlot*)targetBegin, (StridedSlot*)targetEnd, (StridedSlotAllocator*)target, default(NativeArgument));
                             ReleaseMemory((void*)*(int*)((nint)target + 4));
                         }
                         uint newCount = (uint)((*(int*)((nint)source + 8) - *(int*)((nint)source + 4)) / 20);
@@ -1210,7 +1210,7 @@ internal partial class Module1
                         // == 0 branch above already excludes that.
                         if (TryAllocateList(target, newCount))
                         {
-                            *(int*)((nint)target + 8) = (int)a(target, (StridedSlot*)*(int*)((nint)source + 4), (StridedSlot*)*(int*)((nint)source + 8), (StridedSlot*)*(int*)((nint)target + 4));
+                            *(int*)((nint)target + 8) = (int)UninitializedCopy(target, (StridedSlot*)*(int*)((nint)source + 4), (StridedSlot*)*(int*)((nint)source + 8), (StridedSlot*)*(int*)((nint)target + 4));
                         }
                     }
                 }
@@ -1228,7 +1228,7 @@ internal partial class Module1
         {
             if (target != null)
             {
-                a(target, source);
+                ConstructCopy(target, source);
             }
             completed = true;
         }
@@ -1236,7 +1236,7 @@ internal partial class Module1
         {
             if (!completed)
             {
-                b((void*)saved, block);
+                PlacementDelete((void*)saved, block);
             }
         }
     }
@@ -1258,7 +1258,7 @@ internal partial class Module1
             do
             {
                 MergeObjects((NativeHandleWrapper*)target, (NativeHandleWrapper*)source);
-                b((NativeSizedPointer*)((nint)target + 4), (NativeSizedPointer*)((nint)target + distance + 4));
+                Assign((NativeSizedPointer*)((nint)target + 4), (NativeSizedPointer*)((nint)target + distance + 4));
                 target = (StridedSlot*)((nint)target + 20);
                 source = (StridedSlot*)((nint)source + 20);
             }

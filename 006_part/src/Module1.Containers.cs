@@ -24,12 +24,12 @@ internal partial class Module1
     /// The runtime's length error: a vector was asked for more elements than 32 bits can address.
     /// Thrown before anything is allocated.
     /// </summary>
-    internal static void ar()
+    internal static void ThrowLengthError()
     {
         throw new ArgumentOutOfRangeException("count", "vector<T> too long");
     }
 
-    internal static void aw()
+    internal static void ThrowListLengthError()
     {
         throw new ArgumentOutOfRangeException("count", "vector<T> too long");
     }
@@ -48,12 +48,12 @@ internal partial class Module1
         return block;
     }
 
-    internal static unsafe NativeTypedArray* a(TypedArrayAllocator* allocator, uint count)
+    internal static unsafe NativeTypedArray* Allocate(TypedArrayAllocator* allocator, uint count)
     {
         return (NativeTypedArray*)AllocateElements(count, 16);
     }
 
-    internal static unsafe StridedSlot* a(StridedSlotAllocator* allocator, uint count)
+    internal static unsafe StridedSlot* Allocate(StridedSlotAllocator* allocator, uint count)
     {
         return (StridedSlot*)AllocateElements(count, 20);
     }
@@ -62,7 +62,7 @@ internal partial class Module1
     /// Placement delete, called when a copy into raw memory throws: the memory belongs to the
     /// caller, so nothing is freed.
     /// </summary>
-    internal static unsafe void b(void* memory, void* place)
+    internal static unsafe void PlacementDelete(void* memory, void* place)
     {
     }
 
@@ -81,7 +81,7 @@ internal partial class Module1
         }
         if (uint.MaxValue / size < count)
         {
-            ar();
+            ThrowLengthError();
         }
         byte* block = (byte*)AllocateElements(count, size);
         *(int*)((nint)record + 4) = (int)block;
@@ -91,13 +91,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool b(NativeElementArray* target, uint count)
+    internal static unsafe bool TryAllocate(NativeElementArray* target, uint count)
     {
         return TryAllocateRecord(target, count, 16);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool b(NativeCountedPointer* target, uint count)
+    internal static unsafe bool TryAllocate(NativeCountedPointer* target, uint count)
     {
         return TryAllocateRecord(target, count, 16);
     }
@@ -137,7 +137,7 @@ internal partial class Module1
         {
             if (uint.MaxValue / size < count)
             {
-                ar();
+                ThrowLengthError();
             }
             uint grown = capacity + capacity / 2u;
             Reallocate(record, grown < count || uint.MaxValue / size < grown ? count : grown, size);
@@ -150,17 +150,17 @@ internal partial class Module1
         *(int*)((nint)record + 8) = (int)end;
     }
 
-    internal static unsafe void a(IntArrayStorage* storage, uint count)
+    internal static unsafe void Resize(IntArrayStorage* storage, uint count)
     {
         GrowRecord(storage, count, 16);
     }
 
-    internal static unsafe void a(StringArrayStorage* storage, uint count)
+    internal static unsafe void Resize(StringArrayStorage* storage, uint count)
     {
         GrowRecord(storage, count, 16);
     }
 
-    internal static unsafe void a(PairStorage* storage, uint count)
+    internal static unsafe void Resize(PairStorage* storage, uint count)
     {
         GrowRecord(storage, count, 16);
     }
@@ -169,7 +169,7 @@ internal partial class Module1
     /// Resizes the string vector record at address record to count strings; a new string is
     /// empty, with its text in place (capacity 15 at +24).
     /// </summary>
-    internal static unsafe void a(int record, uint count)
+    internal static unsafe void ResizeStringVector(int record, uint count)
     {
         int live = Last((void*)record) - First((void*)record);
         GrowRecord((void*)record, count, 28);
@@ -182,7 +182,7 @@ internal partial class Module1
     /// <summary>
     /// Resizes the vector record at address record to count empty vector records.
     /// </summary>
-    internal static unsafe void b(int record, uint count)
+    internal static unsafe void ResizeVectorOfVectors(int record, uint count)
     {
         GrowRecord((void*)record, count, 16);
     }
@@ -190,13 +190,13 @@ internal partial class Module1
     /// <summary>
     /// reserve(): room for count ints, the live ones kept.
     /// </summary>
-    internal static unsafe void a(NativeSizedPointer* slot, uint count)
+    internal static unsafe void Reserve(NativeSizedPointer* slot, uint count)
     {
         if ((uint)(*(int*)((nint)slot + 12) - First(slot)) / 4u < count)
         {
             if (1073741823u < count)
             {
-                ar();
+                ThrowLengthError();
             }
             Reallocate(slot, count, 4);
         }
@@ -205,14 +205,14 @@ internal partial class Module1
     /// <summary>
     /// Appends each value; a full block grows by half its capacity, or by one when empty.
     /// </summary>
-    internal static unsafe void a(IEnumerable<int> values, NativeSizedPointer* slot)
+    internal static unsafe void AppendAll(IEnumerable<int> values, NativeSizedPointer* slot)
     {
         foreach (int value in values)
         {
             if (Last(slot) == *(int*)((nint)slot + 12))
             {
                 uint capacity = (uint)(Last(slot) - First(slot)) / 4u;
-                a(slot, capacity + Math.Max(capacity / 2u, 1u));
+                Reserve(slot, capacity + Math.Max(capacity / 2u, 1u));
             }
             *(int*)Last(slot) = value;
             *(int*)((nint)slot + 8) = Last(slot) + 4;
@@ -238,7 +238,7 @@ internal partial class Module1
         CopyPlainRecord(@this, other, 16);
     }
 
-    internal static unsafe void b(NativeCountedPointer* target, NativeCountedPointer* source)
+    internal static unsafe void ConstructCopy(NativeCountedPointer* target, NativeCountedPointer* source)
     {
         CopyCountedPointer(target, source);
     }
@@ -248,7 +248,7 @@ internal partial class Module1
         CopyPlainRecord(@this, other, 4);
     }
 
-    internal static unsafe void a(NativeSizedPointer* target, NativeSizedPointer* source)
+    internal static unsafe void ConstructCopy(NativeSizedPointer* target, NativeSizedPointer* source)
     {
         AssignSizedPointer(target, source);
     }
@@ -273,7 +273,7 @@ internal partial class Module1
     /// is copied over the block, which is kept; otherwise the block is replaced by one of the
     /// source's size.
     /// </summary>
-    internal static unsafe void b(NativeSizedPointer* target, NativeSizedPointer* source)
+    internal static unsafe void Assign(NativeSizedPointer* target, NativeSizedPointer* source)
     {
         if (target != source)
         {
@@ -295,7 +295,7 @@ internal partial class Module1
     /// Assignment of 16-byte plain values from first to last over destination; returns the end of
     /// what was written.
     /// </summary>
-    internal static unsafe BufferIterator* b(BufferIterator* first, BufferIterator* last, BufferIterator* destination)
+    internal static unsafe BufferIterator* CopyPlainRange(BufferIterator* first, BufferIterator* last, BufferIterator* destination)
     {
         long bytes = (nint)last - (nint)first;
         Buffer.MemoryCopy(first, destination, bytes, bytes);
@@ -306,12 +306,12 @@ internal partial class Module1
     /// The copies into raw memory after the old end: each builds its elements from first to last at
     /// destination and returns the end of what was built.
     /// </summary>
-    internal static unsafe BufferIterator* a(NativeCountedPointer* owner, BufferIterator* first, BufferIterator* last, BufferIterator* destination)
+    internal static unsafe BufferIterator* UninitializedCopy(NativeCountedPointer* owner, BufferIterator* first, BufferIterator* last, BufferIterator* destination)
     {
-        return b(first, last, destination);
+        return CopyPlainRange(first, last, destination);
     }
 
-    internal static unsafe NativeCountedPointer* a(NativeElementArray* owner, NativeCountedPointer* first, NativeCountedPointer* last, NativeCountedPointer* destination)
+    internal static unsafe NativeCountedPointer* UninitializedCopy(NativeElementArray* owner, NativeCountedPointer* first, NativeCountedPointer* last, NativeCountedPointer* destination)
     {
         for (; first != last; first = (NativeCountedPointer*)((nint)first + 16))
         {
@@ -321,7 +321,7 @@ internal partial class Module1
         return destination;
     }
 
-    internal static unsafe NativeTypedArray* a(NativeSecondTypedArray* owner, NativeTypedArray* first, NativeTypedArray* last, NativeTypedArray* destination)
+    internal static unsafe NativeTypedArray* UninitializedCopy(NativeSecondTypedArray* owner, NativeTypedArray* first, NativeTypedArray* last, NativeTypedArray* destination)
     {
         for (; first != last; first = (NativeTypedArray*)((nint)first + 16))
         {
@@ -331,7 +331,7 @@ internal partial class Module1
         return destination;
     }
 
-    internal static unsafe StridedSlot* a(NativeTypedArray* owner, StridedSlot* first, StridedSlot* last, StridedSlot* destination)
+    internal static unsafe StridedSlot* UninitializedCopy(NativeTypedArray* owner, StridedSlot* first, StridedSlot* last, StridedSlot* destination)
     {
         for (; first != last; first = (StridedSlot*)((nint)first + 20))
         {
@@ -347,13 +347,13 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void CopyElementArray(NativeElementArray* @this, NativeElementArray* other)
     {
-        if (b(@this, (uint)(Last(other) - First(other) >> 4)))
+        if (TryAllocate(@this, (uint)(Last(other) - First(other) >> 4)))
         {
-            *(int*)((nint)@this + 8) = (int)a(@this, (NativeCountedPointer*)First(other), (NativeCountedPointer*)Last(other), (NativeCountedPointer*)First(@this));
+            *(int*)((nint)@this + 8) = (int)UninitializedCopy(@this, (NativeCountedPointer*)First(other), (NativeCountedPointer*)Last(other), (NativeCountedPointer*)First(@this));
         }
     }
 
-    internal static unsafe void b(NativeElementArray* target, NativeElementArray* source)
+    internal static unsafe void ConstructCopy(NativeElementArray* target, NativeElementArray* source)
     {
         CopyElementArray(target, source);
     }
@@ -362,11 +362,11 @@ internal partial class Module1
     {
         if (TryAllocateList(@this, (uint)((Last(other) - First(other)) / 20)))
         {
-            *(int*)((nint)@this + 8) = (int)a(@this, (StridedSlot*)First(other), (StridedSlot*)Last(other), (StridedSlot*)First(@this));
+            *(int*)((nint)@this + 8) = (int)UninitializedCopy(@this, (StridedSlot*)First(other), (StridedSlot*)Last(other), (StridedSlot*)First(@this));
         }
     }
 
-    internal static unsafe void b(NativeTypedArray* target, NativeTypedArray* source)
+    internal static unsafe void ConstructCopy(NativeTypedArray* target, NativeTypedArray* source)
     {
         CopyTypedArray(target, source);
     }
@@ -375,11 +375,11 @@ internal partial class Module1
     {
         if (TryAllocateArray(@this, (uint)(Last(other) - First(other) >> 4)))
         {
-            *(int*)((nint)@this + 8) = (int)a(@this, (NativeTypedArray*)First(other), (NativeTypedArray*)Last(other), (NativeTypedArray*)First(@this));
+            *(int*)((nint)@this + 8) = (int)UninitializedCopy(@this, (NativeTypedArray*)First(other), (NativeTypedArray*)Last(other), (NativeTypedArray*)First(@this));
         }
     }
 
-    internal static unsafe void b(NativeSecondTypedArray* target, NativeSecondTypedArray* source)
+    internal static unsafe void ConstructCopy(NativeSecondTypedArray* target, NativeSecondTypedArray* source)
     {
         CopySecondTypedArray(target, source);
     }
@@ -396,7 +396,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void a(NativeValueSlot* target, NativeValueSlot* source)
+    internal static unsafe void ConstructCopy(NativeValueSlot* target, NativeValueSlot* source)
     {
         AssignValueSlot(target, source);
     }
@@ -404,7 +404,7 @@ internal partial class Module1
     /// <summary>
     /// Range destroyers: each element gives back what it owns, in place.
     /// </summary>
-    internal static unsafe void a(NativeCountedPointer* first, NativeCountedPointer* last, CountedPointerAllocator* allocator)
+    internal static unsafe void DestroyRange(NativeCountedPointer* first, NativeCountedPointer* last, CountedPointerAllocator* allocator)
     {
         for (; first != last; first = (NativeCountedPointer*)((nint)first + 16))
         {
@@ -414,10 +414,10 @@ internal partial class Module1
 
     internal static unsafe void DestroyElementRange(uint first, int last, CountedPointerAllocator* allocator)
     {
-        a((NativeCountedPointer*)first, (NativeCountedPointer*)last, allocator);
+        DestroyRange((NativeCountedPointer*)first, (NativeCountedPointer*)last, allocator);
     }
 
-    internal static unsafe void a(StridedSlot* first, StridedSlot* last, StridedSlotAllocator* allocator, NativeArgument tag)
+    internal static unsafe void DestroyRange(StridedSlot* first, StridedSlot* last, StridedSlotAllocator* allocator, NativeArgument tag)
     {
         for (; first != last; first = (StridedSlot*)((nint)first + 20))
         {
@@ -428,7 +428,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyTypedRange(uint first, int last, StridedSlotAllocator* allocator, NativeArgument tag)
     {
-        a((StridedSlot*)first, (StridedSlot*)last, allocator, tag);
+        DestroyRange((StridedSlot*)first, (StridedSlot*)last, allocator, tag);
     }
 
     /// <summary>
@@ -465,59 +465,59 @@ internal partial class Module1
     /// <summary>
     /// clear(): the elements are destroyed and end goes back to begin; the block is kept.
     /// </summary>
-    internal static unsafe void a(NativeElementArray* target)
+    internal static unsafe void Clear(NativeElementArray* target)
     {
-        a((NativeCountedPointer*)First(target), (NativeCountedPointer*)Last(target), (CountedPointerAllocator*)target);
+        DestroyRange((NativeCountedPointer*)First(target), (NativeCountedPointer*)Last(target), (CountedPointerAllocator*)target);
         *(int*)((nint)target + 8) = First(target);
     }
 
-    internal static unsafe void c(NativeCountedPointer* target)
+    internal static unsafe void Clear(NativeCountedPointer* target)
     {
         *(int*)((nint)target + 8) = First(target);
     }
 
-    internal static unsafe void a(NativeSecondTypedArray* target)
+    internal static unsafe void Clear(NativeSecondTypedArray* target)
     {
         DestroyListRange((NativeTypedArray*)First(target), (NativeTypedArray*)Last(target), (TypedArrayAllocator*)target, default(NativeArgument));
         *(int*)((nint)target + 8) = First(target);
     }
 
-    internal static unsafe void a(NativeTypedArray* target)
+    internal static unsafe void Clear(NativeTypedArray* target)
     {
-        a((StridedSlot*)First(target), (StridedSlot*)Last(target), (StridedSlotAllocator*)target, default(NativeArgument));
+        DestroyRange((StridedSlot*)First(target), (StridedSlot*)Last(target), (StridedSlotAllocator*)target, default(NativeArgument));
         *(int*)((nint)target + 8) = First(target);
     }
 
     /// <summary>
-    /// Slots that keep a GCHandle in their first 4 bytes: lr, ls and lt make one with a null
-    /// target, b frees it and zeroes the slot.
+    /// Slots that keep a GCHandle in their first 4 bytes: CreateHandle makes one with a null
+    /// target, DestroyHandle frees it and zeroes the slot.
     /// </summary>
-    internal static unsafe void lr(BucketHandle* handle)
+    internal static unsafe void CreateHandle(BucketHandle* handle)
     {
         AllocHandle((HandleSlot*)handle);
     }
 
-    internal static unsafe void ls(EntryHandle* handle)
+    internal static unsafe void CreateHandle(EntryHandle* handle)
     {
         AllocHandle((HandleSlot*)handle);
     }
 
-    internal static unsafe void lt(SlotHandle* handle)
+    internal static unsafe void CreateHandle(SlotHandle* handle)
     {
         AllocHandle((HandleSlot*)handle);
     }
 
-    internal static unsafe void b(BucketHandle* handle)
+    internal static unsafe void DestroyHandle(BucketHandle* handle)
     {
         FreeHandleSlot((HandleSlot*)handle);
     }
 
-    internal static unsafe void b(EntryHandle* handle)
+    internal static unsafe void DestroyHandle(EntryHandle* handle)
     {
         FreeHandleSlot((HandleSlot*)handle);
     }
 
-    internal static unsafe void b(SlotHandle* handle)
+    internal static unsafe void DestroyHandle(SlotHandle* handle)
     {
         FreeHandleSlot((HandleSlot*)handle);
     }
