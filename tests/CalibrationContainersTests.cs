@@ -12,7 +12,7 @@ using IntArrayStorage = part006::IntArrayStorage;
 using NativeCountedPointer = part006::NativeCountedPointer;
 using NativeElementArray = part006::NativeElementArray;
 using NativeHandleEntry = part006::NativeHandleEntry;
-using NativeSizedPointer = part006::NativeSizedPointer;
+using NativeIntVector = part006::NativeIntVector;
 using NativeTypedArray = part006::NativeTypedArray;
 using PairStorage = part006::PairStorage;
 using PairedHandleSlot = part006::PairedHandleSlot;
@@ -96,7 +96,7 @@ public unsafe class CalibrationContainersTests
         Assert.NotEqual(firstBlock, storage[1]);
         int[][] expected = { new[] { 1, 2, 3 }, new[] { 4, 5 }, new[] { 6 }, new int[0], new int[0] };
         Assert.Equal(expected, Enumerable.Range(0, Count(storage, 16)).Select(i => Ints(At(storage, i, 16))));
-        M.ClearValueRange((NativeSizedPointer*)storage[1], (NativeSizedPointer*)storage[2], null);
+        M.ClearValueRange((NativeIntVector*)storage[1], (NativeIntVector*)storage[2], null);
         M.ReleaseMemory((void*)storage[1]);
         M.ReleaseMemory(storage);
     }
@@ -186,7 +186,7 @@ public unsafe class CalibrationContainersTests
             int* slot = (int*)source[2];
             slot[0] = (int)shared;
             slot[1] = slot[2] = slot[3] = slot[4] = 0;
-            M.AppendAll(new[] { i, i + 1 }, (NativeSizedPointer*)(slot + 1));
+            M.AppendAll(new[] { i, i + 1 }, (NativeIntVector*)(slot + 1));
             *shared += 1;
             source[2] += 20;
         }

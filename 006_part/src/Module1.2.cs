@@ -235,10 +235,10 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe NativeSizedPointer* CopyValueRange(NativeSizedPointer* first, NativeSizedPointer* last, NativeSizedPointer* destination)
+    internal static unsafe NativeIntVector* CopyValueRange(NativeIntVector* first, NativeIntVector* last, NativeIntVector* destination)
     {
-        NativeSizedPointer* source;
-        NativeSizedPointer* target = destination;
+        NativeIntVector* source;
+        NativeIntVector* target = destination;
         source = first;
         if ((nint)first != (nint)last)
         {
@@ -247,21 +247,21 @@ internal partial class Module1
                 // Forward order: with overlap, destination must not lie inside (first, last).
                 // Returns one past the last record written.
                 Assign(target, source);
-                target = (NativeSizedPointer*)((nint)target + 16);
-                source = (NativeSizedPointer*)((nint)source + 16);
+                target = (NativeIntVector*)((nint)target + 16);
+                source = (NativeIntVector*)((nint)source + 16);
             }
             while ((nint)source != (nint)last);
         }
         return target;
     }
 
-    internal static unsafe void ClearValueRange(NativeSizedPointer* first, NativeSizedPointer* last, IntVectorAllocator* allocator)
+    internal static unsafe void ClearValueRange(NativeIntVector* first, NativeIntVector* last, IntVectorAllocator* allocator)
     {
         if ((nint)first != (nint)last)
         {
             // current points at field +4 of each 16-byte record, so the loop end test subtracts 4
             // to compare the record start with last.
-            NativeSizedPointer* current = (NativeSizedPointer*)((nint)first + 4);
+            NativeIntVector* current = (NativeIntVector*)((nint)first + 4);
             do
             {
                 // The freed buffer is nulled along with its end and capacity fields, so a second
@@ -274,7 +274,7 @@ internal partial class Module1
                 *(int*)current = 0;
                 *(int*)((nint)current + 4) = 0;
                 *(int*)((nint)current + 8) = 0;
-                current = (NativeSizedPointer*)((nint)current + 16);
+                current = (NativeIntVector*)((nint)current + 16);
             }
             while ((nint)current - 4 != (nint)last);
         }
@@ -364,7 +364,7 @@ internal partial class Module1
             do
             {
                 MergeObjects((NativeHandleWrapper*)current, (NativeHandleWrapper*)value);
-                Assign((NativeSizedPointer*)((nint)current + 4), (NativeSizedPointer*)valueTail);
+                Assign((NativeIntVector*)((nint)current + 4), (NativeIntVector*)valueTail);
                 // StridedSlot records are 20 bytes apart.
                 current = (StridedSlot*)((nint)current + 20);
             }
@@ -503,7 +503,7 @@ internal partial class Module1
     {
         if (source != null)
         {
-            NativeSizedPointer* slot;
+            NativeIntVector* slot;
             uint index;
             int[] inner;
             int offset;
@@ -516,7 +516,7 @@ internal partial class Module1
                 offset = (int)existing * 16;
                 do
                 {
-                    slot = (NativeSizedPointer*)(*(int*)((nint)storage + 4) + offset);
+                    slot = (NativeIntVector*)(*(int*)((nint)storage + 4) + offset);
                     inner = source[(int)index];
                     // Null inner arrays are skipped, and their records keep their current
                     // contents.
@@ -916,7 +916,7 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void ReleaseSlotStorage(IntVectorAllocator* allocator, NativeSizedPointer* slot)
+    internal static unsafe void ReleaseSlotStorage(IntVectorAllocator* allocator, NativeIntVector* slot)
     {
         // Freeing and then zeroing all three fields leaves an empty slot that can be released
         // again without a second free.
@@ -1032,17 +1032,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe NativeSizedPointer* MoveValueBackward(NativeSizedPointer* first, NativeSizedPointer* last, NativeSizedPointer* destination)
+    internal static unsafe NativeIntVector* MoveValueBackward(NativeIntVector* first, NativeIntVector* last, NativeIntVector* destination)
     {
-        NativeSizedPointer* source;
-        NativeSizedPointer* target = destination;
+        NativeIntVector* source;
+        NativeIntVector* target = destination;
         source = last;
         if ((nint)first != (nint)last)
         {
             do
             {
-                source = (NativeSizedPointer*)((nint)source - 16);
-                target = (NativeSizedPointer*)((nint)target - 16);
+                source = (NativeIntVector*)((nint)source - 16);
+                target = (NativeIntVector*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
                 SwapSlots(target, source);
@@ -1072,9 +1072,9 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void AssignWithRollbackSlots(IntVectorAllocator* allocator, NativeSizedPointer* target, NativeSizedPointer* source)
+    internal static unsafe void AssignWithRollbackSlots(IntVectorAllocator* allocator, NativeIntVector* target, NativeIntVector* source)
     {
-        NativeSizedPointer* saved = target;
+        NativeIntVector* saved = target;
         void* block = (void*)target;
         bool completed = false;
         try
@@ -1258,7 +1258,7 @@ internal partial class Module1
             do
             {
                 MergeObjects((NativeHandleWrapper*)target, (NativeHandleWrapper*)source);
-                Assign((NativeSizedPointer*)((nint)target + 4), (NativeSizedPointer*)((nint)target + distance + 4));
+                Assign((NativeIntVector*)((nint)target + 4), (NativeIntVector*)((nint)target + distance + 4));
                 target = (StridedSlot*)((nint)target + 20);
                 source = (StridedSlot*)((nint)source + 20);
             }

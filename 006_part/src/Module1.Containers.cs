@@ -190,7 +190,7 @@ internal partial class Module1
     /// <summary>
     /// reserve(): room for count ints, the live ones kept.
     /// </summary>
-    internal static unsafe void Reserve(NativeSizedPointer* slot, uint count)
+    internal static unsafe void Reserve(NativeIntVector* slot, uint count)
     {
         if ((uint)(*(int*)((nint)slot + 12) - First(slot)) / 4u < count)
         {
@@ -205,7 +205,7 @@ internal partial class Module1
     /// <summary>
     /// Appends each value; a full block grows by half its capacity, or by one when empty.
     /// </summary>
-    internal static unsafe void AppendAll(IEnumerable<int> values, NativeSizedPointer* slot)
+    internal static unsafe void AppendAll(IEnumerable<int> values, NativeIntVector* slot)
     {
         foreach (int value in values)
         {
@@ -243,14 +243,14 @@ internal partial class Module1
         CopyCountedPointer(target, source);
     }
 
-    internal static unsafe void AssignSizedPointer(NativeSizedPointer* @this, NativeSizedPointer* other)
+    internal static unsafe void CopyIntVector(NativeIntVector* @this, NativeIntVector* other)
     {
         CopyPlainRecord(@this, other, 4);
     }
 
-    internal static unsafe void ConstructCopy(NativeSizedPointer* target, NativeSizedPointer* source)
+    internal static unsafe void ConstructCopy(NativeIntVector* target, NativeIntVector* source)
     {
-        AssignSizedPointer(target, source);
+        CopyIntVector(target, source);
     }
 
     /// <summary>
@@ -273,7 +273,7 @@ internal partial class Module1
     /// is copied over the block, which is kept; otherwise the block is replaced by one of the
     /// source's size.
     /// </summary>
-    internal static unsafe void Assign(NativeSizedPointer* target, NativeSizedPointer* source)
+    internal static unsafe void Assign(NativeIntVector* target, NativeIntVector* source)
     {
         if (target != source)
         {
@@ -336,7 +336,7 @@ internal partial class Module1
         for (; first != last; first = (StridedSlot*)((nint)first + 20))
         {
             AddObject((NativeHandleWrapper*)destination, (NativeHandleWrapper*)first);
-            AssignSizedPointer((NativeSizedPointer*)((nint)destination + 4), (NativeSizedPointer*)((nint)first + 4));
+            CopyIntVector((NativeIntVector*)((nint)destination + 4), (NativeIntVector*)((nint)first + 4));
             destination = (StridedSlot*)((nint)destination + 20);
         }
         return destination;
@@ -422,7 +422,7 @@ internal partial class Module1
         for (; first != last; first = (StridedSlot*)((nint)first + 20))
         {
             ReleaseObject((NativeHandleWrapper*)first);
-            NativeSizedPointer.Destroy((NativeSizedPointer*)((nint)first + 4));
+            NativeIntVector.Destroy((NativeIntVector*)((nint)first + 4));
         }
     }
 

@@ -93,7 +93,7 @@ internal partial class Module1
     /// <summary>
     /// Same three-field swap as the SwapSlots above.
     /// </summary>
-    internal static unsafe void SwapSlots(NativeSizedPointer* @this, NativeSizedPointer* obj)
+    internal static unsafe void SwapSlots(NativeIntVector* @this, NativeIntVector* obj)
     {
         if (@this != obj)
         {

@@ -6,16 +6,16 @@ using System.Runtime.InteropServices;
 [DebugInfoInPDB]
 [MiscellaneousBits(64)]
 [NativeCppClass]
-internal struct NativeSizedPointer
+internal struct NativeIntVector
 {
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeSizedPointer* _this, NativeSizedPointer* other)
+	public static unsafe void CopyFrom(NativeIntVector* _this, NativeIntVector* other)
 	{
-		Module1.AssignSizedPointer(_this, other);
+		Module1.CopyIntVector(_this, other);
 	}
 
 	[SpecialName]
-	public static unsafe void Destroy(NativeSizedPointer* _this)
+	public static unsafe void Destroy(NativeIntVector* _this)
 	{
 		// The block at offset 4 is freed only when nonzero. All three fields are cleared
 		// afterwards, so a repeated Destroy releases nothing.
