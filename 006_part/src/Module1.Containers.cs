@@ -256,12 +256,12 @@ internal partial class Module1
     /// <summary>
     /// A segment's values: the doubles from begin to end.
     /// </summary>
-    internal static unsafe void CopyOwnedPointer(NativeOwnedPointer* @this, NativeOwnedPointer* other)
+    internal static unsafe void CopyDoubleVector(NativeDoubleVector* @this, NativeDoubleVector* other)
     {
         CopyPlainRecord(@this, other, 8);
     }
 
-    internal static unsafe double[] GetOwnedPointer(NativeOwnedPointer* item)
+    internal static unsafe double[] ToDoubleArray(NativeDoubleVector* item)
     {
         double[] values = new double[(Last(item) - First(item)) / 8];
         Marshal.Copy((IntPtr)First(item), values, 0, values.Length);

@@ -531,9 +531,9 @@ internal partial class Module1
         return @this;
     }
 
-    internal static unsafe NativeSegment* AllocSegmentFromList(NativeSegment* @this, NativeOwnedPointer* item)
+    internal static unsafe NativeSegment* AllocSegmentFromList(NativeSegment* @this, NativeDoubleVector* item)
     {
-        System.IntPtr handle = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new ManagedSegment(GetOwnedPointer(item)));
+        System.IntPtr handle = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new ManagedSegment(ToDoubleArray(item)));
         *(int*)@this = (int)handle.ToPointer();
         return @this;
     }

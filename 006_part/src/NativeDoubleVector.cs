@@ -6,16 +6,16 @@ using System.Runtime.InteropServices;
 [NativeCppClass]
 [MiscellaneousBits(64)]
 [DebugInfoInPDB]
-internal struct NativeOwnedPointer
+internal struct NativeDoubleVector
 {
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeOwnedPointer* _this, NativeOwnedPointer* other)
+	public static unsafe void CopyFrom(NativeDoubleVector* _this, NativeDoubleVector* other)
 	{
-		Module1.CopyOwnedPointer(_this, other);
+		Module1.CopyDoubleVector(_this, other);
 	}
 
 	[SpecialName]
-	public static unsafe void Destroy(NativeOwnedPointer* _this)
+	public static unsafe void Destroy(NativeDoubleVector* _this)
 	{
 		// Offset 4 holds the block pointer, which is freed only when nonzero. Offsets 4, 8 and 12
 		// are then zeroed, so a repeated Destroy frees nothing.
