@@ -9,7 +9,7 @@ using M = part006::Module1;
 using ErrorReporterSlot = part006::ErrorReporterSlot;
 using HandleSlot = part006::HandleSlot;
 using IntArrayStorage = part006::IntArrayStorage;
-using NativeCountedPointer = part006::NativeCountedPointer;
+using NativePlainVector = part006::NativePlainVector;
 using NativeElementArray = part006::NativeElementArray;
 using NativeHandleEntry = part006::NativeHandleEntry;
 using NativeIntVector = part006::NativeIntVector;
@@ -48,7 +48,7 @@ public unsafe class CalibrationContainersTests
     // A vector of 16-byte values, each value's first int given.
     private static void FillValues(int* record, params int[] values)
     {
-        M.TryAllocate((NativeCountedPointer*)record, (uint)values.Length);
+        M.TryAllocate((NativePlainVector*)record, (uint)values.Length);
         foreach (int value in values)
         {
             *(int*)record[2] = value;
@@ -233,10 +233,10 @@ public unsafe class CalibrationContainersTests
     public void MoveSlotRangeBackwardShiftsRecordsUpByOne()
     {
         int* buffer = NewBuffer(4, new[] { 1 }, new[] { 2 }, new[] { 3 }, new int[0]);
-        var first = (NativeCountedPointer*)buffer[1];
-        var moved = M.MoveSlotRangeBackward(first, (NativeCountedPointer*)(buffer[1] + 48), (NativeCountedPointer*)(buffer[1] + 64));
+        var first = (NativePlainVector*)buffer[1];
+        var moved = M.MoveSlotRangeBackward(first, (NativePlainVector*)(buffer[1] + 48), (NativePlainVector*)(buffer[1] + 64));
 
-        Assert.True(moved == (NativeCountedPointer*)(buffer[1] + 16));
+        Assert.True(moved == (NativePlainVector*)(buffer[1] + 16));
         Assert.Equal(new[] { new int[0], new[] { 1 }, new[] { 2 }, new[] { 3 } }, Lists(buffer));
         FreeBuffer(buffer);
     }

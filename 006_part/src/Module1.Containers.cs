@@ -97,7 +97,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TryAllocate(NativeCountedPointer* target, uint count)
+    internal static unsafe bool TryAllocate(NativePlainVector* target, uint count)
     {
         return TryAllocateRecord(target, count, 16);
     }
@@ -233,14 +233,14 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void CopyCountedPointer(NativeCountedPointer* @this, NativeCountedPointer* other)
+    internal static unsafe void CopyPlainVector(NativePlainVector* @this, NativePlainVector* other)
     {
         CopyPlainRecord(@this, other, 16);
     }
 
-    internal static unsafe void ConstructCopy(NativeCountedPointer* target, NativeCountedPointer* source)
+    internal static unsafe void ConstructCopy(NativePlainVector* target, NativePlainVector* source)
     {
-        CopyCountedPointer(target, source);
+        CopyPlainVector(target, source);
     }
 
     internal static unsafe void CopyIntVector(NativeIntVector* @this, NativeIntVector* other)
@@ -306,17 +306,17 @@ internal partial class Module1
     /// The copies into raw memory after the old end: each builds its elements from first to last at
     /// destination and returns the end of what was built.
     /// </summary>
-    internal static unsafe BufferIterator* UninitializedCopy(NativeCountedPointer* owner, BufferIterator* first, BufferIterator* last, BufferIterator* destination)
+    internal static unsafe BufferIterator* UninitializedCopy(NativePlainVector* owner, BufferIterator* first, BufferIterator* last, BufferIterator* destination)
     {
         return CopyPlainRange(first, last, destination);
     }
 
-    internal static unsafe NativeCountedPointer* UninitializedCopy(NativeElementArray* owner, NativeCountedPointer* first, NativeCountedPointer* last, NativeCountedPointer* destination)
+    internal static unsafe NativePlainVector* UninitializedCopy(NativeElementArray* owner, NativePlainVector* first, NativePlainVector* last, NativePlainVector* destination)
     {
-        for (; first != last; first = (NativeCountedPointer*)((nint)first + 16))
+        for (; first != last; first = (NativePlainVector*)((nint)first + 16))
         {
-            CopyCountedPointer(destination, first);
-            destination = (NativeCountedPointer*)((nint)destination + 16);
+            CopyPlainVector(destination, first);
+            destination = (NativePlainVector*)((nint)destination + 16);
         }
         return destination;
     }
@@ -349,7 +349,7 @@ internal partial class Module1
     {
         if (TryAllocate(@this, (uint)(Last(other) - First(other) >> 4)))
         {
-            *(int*)((nint)@this + 8) = (int)UninitializedCopy(@this, (NativeCountedPointer*)First(other), (NativeCountedPointer*)Last(other), (NativeCountedPointer*)First(@this));
+            *(int*)((nint)@this + 8) = (int)UninitializedCopy(@this, (NativePlainVector*)First(other), (NativePlainVector*)Last(other), (NativePlainVector*)First(@this));
         }
     }
 
@@ -404,17 +404,17 @@ internal partial class Module1
     /// <summary>
     /// Range destroyers: each element gives back what it owns, in place.
     /// </summary>
-    internal static unsafe void DestroyRange(NativeCountedPointer* first, NativeCountedPointer* last, CountedPointerAllocator* allocator)
+    internal static unsafe void DestroyRange(NativePlainVector* first, NativePlainVector* last, PlainVectorAllocator* allocator)
     {
-        for (; first != last; first = (NativeCountedPointer*)((nint)first + 16))
+        for (; first != last; first = (NativePlainVector*)((nint)first + 16))
         {
-            NativeCountedPointer.Destroy(first);
+            NativePlainVector.Destroy(first);
         }
     }
 
-    internal static unsafe void DestroyElementRange(uint first, int last, CountedPointerAllocator* allocator)
+    internal static unsafe void DestroyElementRange(uint first, int last, PlainVectorAllocator* allocator)
     {
-        DestroyRange((NativeCountedPointer*)first, (NativeCountedPointer*)last, allocator);
+        DestroyRange((NativePlainVector*)first, (NativePlainVector*)last, allocator);
     }
 
     internal static unsafe void DestroyRange(StridedSlot* first, StridedSlot* last, StridedSlotAllocator* allocator, NativeArgument tag)
@@ -467,11 +467,11 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void Clear(NativeElementArray* target)
     {
-        DestroyRange((NativeCountedPointer*)First(target), (NativeCountedPointer*)Last(target), (CountedPointerAllocator*)target);
+        DestroyRange((NativePlainVector*)First(target), (NativePlainVector*)Last(target), (PlainVectorAllocator*)target);
         *(int*)((nint)target + 8) = First(target);
     }
 
-    internal static unsafe void Clear(NativeCountedPointer* target)
+    internal static unsafe void Clear(NativePlainVector* target)
     {
         *(int*)((nint)target + 8) = First(target);
     }

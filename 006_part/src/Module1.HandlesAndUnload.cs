@@ -9,7 +9,7 @@ internal partial class Module1
     /// Swaps the three 4-byte fields at offsets 4, 8 and 12 between two objects; the field at
     /// offset 0 is left alone. Swapping an object with itself does nothing.
     /// </summary>
-    internal static unsafe void SwapSlots(NativeCountedPointer* @this, NativeCountedPointer* obj)
+    internal static unsafe void SwapSlots(NativePlainVector* @this, NativePlainVector* obj)
     {
         if (@this != obj)
         {

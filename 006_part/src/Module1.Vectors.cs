@@ -303,10 +303,10 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe NativeCountedPointer* CopySlotRangeForward(NativeCountedPointer* first, NativeCountedPointer* last, NativeCountedPointer* destination)
+    internal static unsafe NativePlainVector* CopySlotRangeForward(NativePlainVector* first, NativePlainVector* last, NativePlainVector* destination)
     {
-        NativeCountedPointer* source;
-        NativeCountedPointer* target = destination;
+        NativePlainVector* source;
+        NativePlainVector* target = destination;
         source = first;
         if ((nint)first != (nint)last)
         {
@@ -315,25 +315,25 @@ internal partial class Module1
                 // Forward order: with overlap, destination must not lie inside (first, last).
                 // Returns one past the last record written.
                 AssignSlotBuffer(target, source);
-                target = (NativeCountedPointer*)((nint)target + 16);
-                source = (NativeCountedPointer*)((nint)source + 16);
+                target = (NativePlainVector*)((nint)target + 16);
+                source = (NativePlainVector*)((nint)source + 16);
             }
             while ((nint)source != (nint)last);
         }
         return target;
     }
 
-    internal static unsafe NativeCountedPointer* MoveSlotRangeBackward(NativeCountedPointer* first, NativeCountedPointer* last, NativeCountedPointer* destination)
+    internal static unsafe NativePlainVector* MoveSlotRangeBackward(NativePlainVector* first, NativePlainVector* last, NativePlainVector* destination)
     {
-        NativeCountedPointer* source;
-        NativeCountedPointer* target = destination;
+        NativePlainVector* source;
+        NativePlainVector* target = destination;
         source = last;
         if ((nint)first != (nint)last)
         {
             do
             {
-                source = (NativeCountedPointer*)((nint)source - 16);
-                target = (NativeCountedPointer*)((nint)target - 16);
+                source = (NativePlainVector*)((nint)source - 16);
+                target = (NativePlainVector*)((nint)target - 16);
                 // Walks down from last and swaps, so an overlapping destination above the source
                 // is handled. Returns the start of the written range.
                 SwapSlots(target, source);
@@ -625,14 +625,14 @@ internal partial class Module1
         {
             do
             {
-                NativeCountedPointer* item;
+                NativePlainVector* item;
                 uint itemBuffer;
-                NativeCountedPointer* end;
+                NativePlainVector* end;
                 uint begin = (uint)*(int*)((nint)first + 4);
                 if (begin != 0u)
                 {
-                    end = (NativeCountedPointer*)*(int*)((nint)first + 8);
-                    item = (NativeCountedPointer*)begin;
+                    end = (NativePlainVector*)*(int*)((nint)first + 8);
+                    item = (NativePlainVector*)begin;
                     if ((nint)item != (nint)end)
                     {
                         do
@@ -648,7 +648,7 @@ internal partial class Module1
                             *(int*)((nint)item + 4) = 0;
                             *(int*)((nint)item + 8) = 0;
                             *(int*)((nint)item + 12) = 0;
-                            item = (NativeCountedPointer*)((nint)item + 16);
+                            item = (NativePlainVector*)((nint)item + 16);
                         }
                         while ((nint)item != (nint)end);
                     }
@@ -753,7 +753,7 @@ internal partial class Module1
         {
             // Inner records are cleared before their block is released, and the record is left
             // empty either way.
-            DestroyRange((NativeCountedPointer*)first, (NativeCountedPointer*)*(int*)((nint)buffer + 8), (CountedPointerAllocator*)buffer);
+            DestroyRange((NativePlainVector*)first, (NativePlainVector*)*(int*)((nint)buffer + 8), (PlainVectorAllocator*)buffer);
             ReleaseMemory((void*)*(int*)((nint)buffer + 4));
         }
         *(int*)((nint)buffer + 4) = 0;
@@ -783,7 +783,7 @@ internal partial class Module1
                 // source 3, target 5, so records 3 and 4 are destroyed and end = begin + 48.
                 if ((uint)sourceCount <= (uint)targetCount)
                 {
-                    DestroyRange(CopySlotRangeForward((NativeCountedPointer*)sourceBegin, (NativeCountedPointer*)sourceEnd, (NativeCountedPointer*)targetBegin), (NativeCountedPointer*)*(int*)((nint)target + 8), (CountedPointerAllocator*)target);
+                    DestroyRange(CopySlotRangeForward((NativePlainVector*)sourceBegin, (NativePlainVector*)sourceEnd, (NativePlainVector*)targetBegin), (NativePlainVector*)*(int*)((nint)target + 8), (PlainVectorAllocator*)target);
                     *(int*)((nint)target + 8) = (*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4) * 16 + *(int*)((nint)target + 4);
                 }
                 else
@@ -806,9 +806,9 @@ internal partial class Module1
                     if ((uint)sourceCount <= (uint)capacity)
                     {
                         int sourceFirst = *(int*)((nint)source + 4);
-                        NativeCountedPointer* sourceMiddle = (NativeCountedPointer*)(targetCount * 16 + sourceFirst);
-                        CopySlotRangeForward((NativeCountedPointer*)sourceFirst, sourceMiddle, (NativeCountedPointer*)targetBegin);
-                        *(int*)((nint)target + 8) = (int)UninitializedCopy(target, sourceMiddle, (NativeCountedPointer*)*(int*)((nint)source + 8), (NativeCountedPointer*)*(int*)((nint)target + 8));
+                        NativePlainVector* sourceMiddle = (NativePlainVector*)(targetCount * 16 + sourceFirst);
+                        CopySlotRangeForward((NativePlainVector*)sourceFirst, sourceMiddle, (NativePlainVector*)targetBegin);
+                        *(int*)((nint)target + 8) = (int)UninitializedCopy(target, sourceMiddle, (NativePlainVector*)*(int*)((nint)source + 8), (NativePlainVector*)*(int*)((nint)target + 8));
                     }
                     else
                     {
@@ -817,14 +817,14 @@ internal partial class Module1
                         // replaced.
                         if (targetBegin != 0)
                         {
-                            DestroyRange((NativeCountedPointer*)targetBegin, (NativeCountedPointer*)targetEnd, (CountedPointerAllocator*)target);
+                            DestroyRange((NativePlainVector*)targetBegin, (NativePlainVector*)targetEnd, (PlainVectorAllocator*)target);
                             ReleaseMemory((void*)*(int*)((nint)target + 4));
                         }
                         uint newCount = (uint)(*(int*)((nint)source + 8) - *(int*)((nint)source + 4) >> 4);
                         // The end field is written only when TryAllocate returns true.
                         if (TryAllocate(target, newCount))
                         {
-                            *(int*)((nint)target + 8) = (int)UninitializedCopy(target, (NativeCountedPointer*)*(int*)((nint)source + 4), (NativeCountedPointer*)*(int*)((nint)source + 8), (NativeCountedPointer*)*(int*)((nint)target + 4));
+                            *(int*)((nint)target + 8) = (int)UninitializedCopy(target, (NativePlainVector*)*(int*)((nint)source + 4), (NativePlainVector*)*(int*)((nint)source + 8), (NativePlainVector*)*(int*)((nint)target + 4));
                         }
                     }
                 }
@@ -833,9 +833,9 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void AssignWithRollbackBuffer(CountedPointerAllocator* allocator, NativeCountedPointer* target, NativeCountedPointer* source)
+    internal static unsafe void AssignWithRollbackBuffer(PlainVectorAllocator* allocator, NativePlainVector* target, NativePlainVector* source)
     {
-        NativeCountedPointer* saved = target;
+        NativePlainVector* saved = target;
         void* block = (void*)target;
         bool completed = false;
         try
@@ -855,7 +855,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe NativeCountedPointer* AssignSlotBuffer(NativeCountedPointer* target, NativeCountedPointer* source)
+    internal static unsafe NativePlainVector* AssignSlotBuffer(NativePlainVector* target, NativePlainVector* source)
     {
         // Self-assignment returns target unchanged.
         if ((nint)target != (nint)source)

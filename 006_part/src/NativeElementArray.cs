@@ -23,7 +23,7 @@ internal struct NativeElementArray
 		uint num = (uint)(*(int*)((byte*)_this + 4));
 		if (num != 0)
 		{
-			Module1.DestroyElementRange(num, *(int*)((byte*)_this + 8), (CountedPointerAllocator*)_this);
+			Module1.DestroyElementRange(num, *(int*)((byte*)_this + 8), (PlainVectorAllocator*)_this);
 			Module1.ReleaseMemory((void*)(*(int*)((byte*)_this + 4)));
 		}
 		*(int*)((byte*)_this + 4) = 0;

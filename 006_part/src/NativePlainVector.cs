@@ -6,16 +6,16 @@ using System.Runtime.InteropServices;
 [MiscellaneousBits(64)]
 [DebugInfoInPDB]
 [NativeCppClass]
-internal struct NativeCountedPointer
+internal struct NativePlainVector
 {
 	[SpecialName]
-	public static unsafe void CopyFrom(NativeCountedPointer* _this, NativeCountedPointer* other)
+	public static unsafe void CopyFrom(NativePlainVector* _this, NativePlainVector* other)
 	{
-		Module1.CopyCountedPointer(_this, other);
+		Module1.CopyPlainVector(_this, other);
 	}
 
 	[SpecialName]
-	public static unsafe void Destroy(NativeCountedPointer* _this)
+	public static unsafe void Destroy(NativePlainVector* _this)
 	{
 		// Offset 4 holds the block pointer, which is freed only when nonzero. Zeroing offsets 4, 8
 		// and 12 afterwards turns a second Destroy into a no-op.

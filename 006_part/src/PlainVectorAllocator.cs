@@ -4,13 +4,13 @@ using System.Runtime.CompilerServices;
 [DebugInfoInPDB]
 [MiscellaneousBits(64)]
 [NativeCppClass]
-internal struct CountedPointerAllocator
+internal struct PlainVectorAllocator
 {
 	/// <summary>
 	/// CopyFrom is empty, so copying this struct needs no member work.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyFrom(CountedPointerAllocator* _this, CountedPointerAllocator* other)
+	public static unsafe void CopyFrom(PlainVectorAllocator* _this, PlainVectorAllocator* other)
 	{
 	}
 }
