@@ -46,7 +46,6 @@ internal class Module1
   /// </summary>
   internal static string ParseSegmentName(string cktIn, [In][Out] ref int[] physical, [In][Out] ref string[] logical)
   {
-    int[] numArray;
     string cktOut = null;
     string cktOut1 = null;
     if (cktIn == null)
@@ -86,17 +85,16 @@ internal class Module1
         if (physical[1] == physical[2])
         {
           logical = new string[] { "S" };
-          numArray = physical;
-          int num = numArray[0];
-          int num1 = numArray[1];
+          int receiverPort = physical[0];
+          int sourcePort = physical[1];
           physical = new int[2];
-          physical[0] = num;
-          physical[1] = num1;
-          return new StringBuilder().Append(new StringBuilder().Append("S").Append(num).ToString()).Append("_").Append(num1).ToString();
+          physical[0] = receiverPort;
+          physical[1] = sourcePort;
+          return new StringBuilder().Append("S").Append(receiverPort).Append("_").Append(sourcePort).ToString();
         }
       }
       // "a1/b2,1" gives "A1B2_1", physical {1,2,1}, logical {"A","B"}.
-      return new StringBuilder().Append(new StringBuilder().Append(match1.Groups[1].Captures[0].Value.ToUpper()).Append(match1.Groups[4].Captures[0].Value.ToUpper()).ToString()).Append("_").Append(match1.Groups[7].Captures[0].Value).ToString();
+      return new StringBuilder().Append(match1.Groups[1].Captures[0].Value.ToUpper()).Append(match1.Groups[4].Captures[0].Value.ToUpper()).Append("_").Append(match1.Groups[7].Captures[0].Value).ToString();
     }
     matchCollection = new Regex("^(([ab])(\\d+))[,_](\\d+)$", RegexOptions.IgnoreCase).Matches(cktIn);
     if (matchCollection.Count > 0)
